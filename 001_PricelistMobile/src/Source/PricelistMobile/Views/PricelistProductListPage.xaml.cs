@@ -2,7 +2,6 @@ using System;
 using PricelistMobile.Sources;
 using PricelistMobile.Sources.Data;
 using PricelistMobile.Sources.Model;
-using PricelistMobile.Sources.Repository;
 using PricelistMobile.Sources.UserInterface;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -68,7 +68,7 @@ namespace PricelistMobile.Sources.Data
             }
             catch (System.Exception ex)
             {
-                throw new System.Exception("PricelistMobileDatabase.InsertPricelist :" + BRAVERO.Servant.GetErrorMessage(ex));
+                throw new System.Exception("PricelistMobileDatabase.InsertPricelist :" + Servant.GetErrorMessage(ex));
             }
         }
         #endregion 
@@ -289,7 +289,7 @@ namespace PricelistMobile.Sources.Data
             }
             catch (System.Exception ex)
             {
-                throw new System.Exception("PricelistMobileDatabase.InsertPricelistNavigation :" + BRAVERO.Servant.GetErrorMessage(ex));
+                throw new System.Exception("PricelistMobileDatabase.InsertPricelistNavigation :" + Servant.GetErrorMessage(ex));
             }
         }
 
@@ -307,7 +307,7 @@ namespace PricelistMobile.Sources.Data
             }
             catch (System.Exception ex)
             {
-                throw new System.Exception("PricelistMobileDatabase.InsertPricelistNavigationAttribute :" + BRAVERO.Servant.GetErrorMessage(ex));
+                throw new System.Exception("PricelistMobileDatabase.InsertPricelistNavigationAttribute :" + Servant.GetErrorMessage(ex));
             }
         }
 
@@ -325,7 +325,7 @@ namespace PricelistMobile.Sources.Data
             }
             catch (System.Exception ex)
             {
-                throw new System.Exception("PricelistMobileDatabase.InsertPricelistProduct :" + BRAVERO.Servant.GetErrorMessage(ex));
+                throw new System.Exception("PricelistMobileDatabase.InsertPricelistProduct :" + Servant.GetErrorMessage(ex));
             }
         }
 
@@ -343,7 +343,7 @@ namespace PricelistMobile.Sources.Data
             }
             catch (System.Exception ex)
             {
-                throw new System.Exception("PricelistMobileDatabase.InsertPricelistProductAccessory :" + BRAVERO.Servant.GetErrorMessage(ex));
+                throw new System.Exception("PricelistMobileDatabase.InsertPricelistProductAccessory :" + Servant.GetErrorMessage(ex));
             }
         }
 
@@ -360,7 +360,7 @@ namespace PricelistMobile.Sources.Data
             }
             catch (System.Exception ex)
             {
-                throw new System.Exception("PricelistMobileDatabase.InsertPricelistProductAttribute :" + BRAVERO.Servant.GetErrorMessage(ex));
+                throw new System.Exception("PricelistMobileDatabase.InsertPricelistProductAttribute :" + Servant.GetErrorMessage(ex));
             }
         }
 
@@ -377,7 +377,7 @@ namespace PricelistMobile.Sources.Data
             }
             catch (System.Exception ex)
             {
-                throw new System.Exception("PricelistMobileDatabase.InsertPricelistDocument :" + BRAVERO.Servant.GetErrorMessage(ex));
+                throw new System.Exception("PricelistMobileDatabase.InsertPricelistDocument :" + Servant.GetErrorMessage(ex));
             }
         }
 
@@ -394,7 +394,7 @@ namespace PricelistMobile.Sources.Data
             }
             catch (System.Exception ex)
             {
-                throw new System.Exception("PricelistMobileDatabase.InsertTranslation :" + BRAVERO.Servant.GetErrorMessage(ex));
+                throw new System.Exception("PricelistMobileDatabase.InsertTranslation :" + Servant.GetErrorMessage(ex));
             }
         }
 
@@ -412,7 +412,7 @@ namespace PricelistMobile.Sources.Data
             }
             catch (System.Exception ex)
             {
-                throw new System.Exception("PricelistMobileDatabase.DeleteTranslation :" + BRAVERO.Servant.GetErrorMessage(ex));
+                throw new System.Exception("PricelistMobileDatabase.DeleteTranslation :" + Servant.GetErrorMessage(ex));
             }
             return true;
         }
@@ -455,7 +455,7 @@ namespace PricelistMobile.Sources.Data
 
             catch (System.Exception ex)
             {
-                throw new System.Exception("PricelistMobileDatabase.InsertAttachment :" + BRAVERO.Servant.GetErrorMessage(ex));
+                throw new System.Exception("PricelistMobileDatabase.InsertAttachment :" + Servant.GetErrorMessage(ex));
             }
         }
 
@@ -472,7 +472,7 @@ namespace PricelistMobile.Sources.Data
 
             catch (System.Exception ex)
             {
-                throw new System.Exception("PricelistMobileDatabase.DeleteAttachment :" + BRAVERO.Servant.GetErrorMessage(ex));
+                throw new System.Exception("PricelistMobileDatabase.DeleteAttachment :" + Servant.GetErrorMessage(ex));
             }
         }
 
@@ -488,7 +488,7 @@ namespace PricelistMobile.Sources.Data
             }
             catch (System.Exception ex)
             {
-                throw new System.Exception("PricelistMobileDatabase.DeleteAllAttachment :" + BRAVERO.Servant.GetErrorMessage(ex));
+                throw new System.Exception("PricelistMobileDatabase.DeleteAllAttachment :" + Servant.GetErrorMessage(ex));
             }
         }
 
@@ -513,7 +513,7 @@ namespace PricelistMobile.Sources.Data
             }
             catch (System.Exception ex)
             {
-                throw new System.Exception("PricelistMobileDatabase.SaveUserProfile :" + BRAVERO.Servant.GetErrorMessage(ex));
+                throw new System.Exception("PricelistMobileDatabase.SaveUserProfile :" + Servant.GetErrorMessage(ex));
             }
         }
 

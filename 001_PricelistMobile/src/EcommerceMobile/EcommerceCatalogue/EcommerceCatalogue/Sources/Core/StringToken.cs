@@ -19,10 +19,12 @@ namespace PricelistMobile.Sources
 			{
 				return sText;
 			}
-			else if (iType == 1)
+			else if (iType == 1 || iType == 2)
 			{
 				sText = sText.Replace("<b>", "");
 				sText = sText.Replace("</b>", "");
+				sText = sText.Replace("<i>", "");
+				sText = sText.Replace("</i>", "");
 				sText = sText.Trim();
 			}
 
