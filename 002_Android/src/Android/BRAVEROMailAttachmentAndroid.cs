@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 
+[assembly: Xamarin.Forms.Dependency(typeof(BRAVERO.BRAVEROMailAttachmentAndroid))]
 namespace BRAVERO
 {
     public class BRAVEROMailAttachmentAndroid : IJXCMailAttachment

@@ -7,6 +7,7 @@ using Android.Net;
 using Android.OS;
 using Android.Support.V4.Content;
 
+[assembly: Xamarin.Forms.Dependency(typeof(BRAVERO.BRAVEROMailTaskAndroid))]
 namespace BRAVERO
 {
     class BRAVEROMailTaskAndroid : IJXCMailTask

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 
+[assembly: Xamarin.Forms.Dependency(typeof(BRAVERO.BRAVEROMailMessageAndroid))]
 namespace BRAVERO
 {
     public class BRAVEROMailMessageAndroid : IJXCMailMessage
