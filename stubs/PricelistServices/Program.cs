@@ -31,6 +31,10 @@ Pricelist FindPricelist(int id) => store.Load<Pricelist>("pricelists").FirstOrDe
 
 string Fill(string value, string fallback) => string.IsNullOrEmpty(value) ? fallback : value;
 
+// --delay MS: every answer waits that long, as a slow network does.
+int iDelay = builder.Configuration.GetValue("delay", 0);
+app.Use(async (context, next) => { await Task.Delay(iDelay); await next(); });
+
 var api = app.MapGroup("/PricelistServices/api");
 
 // ServiceManager.DoLogin: reads sReturnCode, bLocked (sets Servant.bUserLocked, so it is always sent), the profile

@@ -109,6 +109,32 @@ namespace PricelistMobile.Tests
             Send("tap " + oMatch.Groups[1].Value);
         }
 
+        // Allows the storage permission, types the user and the password into the login page and taps Login;
+        // returns the first screen after it that holds every text.
+        public string LogIn(string sUser, string sPassword, params string[] asExpected)
+        {
+            WaitFor("permission question");
+            Tap("allow");
+            WaitFor("button: Login");
+            Send("type 1 " + sUser);
+            Send("type 2 " + sPassword);
+            WaitFor("button: Login");
+            Tap("button: Login");
+            return WaitFor(asExpected);
+        }
+
+        // On "My Pricelist": Syncronize, yes, and the success message answered; returns the screen with the tiles.
+        public string Synchronize(params string[] asExpected)
+        {
+            WaitFor("button: Syncronize");
+            Tap("button: Syncronize");
+            WaitFor("Are you sure?");
+            Tap("Yes");
+            WaitFor("Pricelist received with success.");
+            Tap("Ok");
+            return WaitFor(asExpected);
+        }
+
         public void Dispose()
         {
             if (!oProcess.HasExited)

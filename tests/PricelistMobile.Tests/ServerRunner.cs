@@ -17,7 +17,7 @@ namespace PricelistMobile.Tests
         public string Address { get; }
         public string Output { get; private set; } = "";
 
-        public ServerRunner()
+        public ServerRunner(int iDelay = 0)
         {
             DataDir = Directory.CreateTempSubdirectory("server").FullName;
             CopyFolder(Path.Combine(DeviceRunner.Root, "stubs", "PricelistServices", "Data"), DataDir);
@@ -26,7 +26,7 @@ namespace PricelistMobile.Tests
             Address = "http://127.0.0.1:" + ((IPEndPoint)oListener.LocalEndpoint).Port;
             oListener.Stop();
             var oInfo = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
-            foreach (string sArgument in new[] { "exec", Path.Combine(DeviceRunner.Root, "stubs", "PricelistServices", "bin", DeviceRunner.Configuration, "net10.0", "PricelistServices.dll"), "--urls", Address, "--data", DataDir })
+            foreach (string sArgument in new[] { "exec", Path.Combine(DeviceRunner.Root, "stubs", "PricelistServices", "bin", DeviceRunner.Configuration, "net10.0", "PricelistServices.dll"), "--urls", Address, "--data", DataDir, "--delay", iDelay.ToString() })
                 oInfo.ArgumentList.Add(sArgument);
             oProcess = Process.Start(oInfo);
             oProcess.OutputDataReceived += (s, e) =>
