@@ -109,13 +109,15 @@ namespace PricelistMobile.Tests
             Send("tap " + oMatch.Groups[1].Value);
         }
 
-        // Allows the storage permission, types the user and the password into the login page and taps Login;
+        // Allows the storage permission when asked, types the user and the password into the login page and taps Login;
         // returns the first screen after it that holds every text.
         public string LogIn(string sUser, string sPassword, params string[] asExpected)
         {
-            WaitFor("permission question");
-            Tap("allow");
-            WaitFor("button: Login");
+            if (WaitFor("== LoginPage").Contains("permission question"))
+            {
+                Tap("allow");
+                WaitFor("[3] button: Login");
+            }
             Send("type 1 " + sUser);
             Send("type 2 " + sPassword);
             WaitFor("button: Login");

@@ -48,6 +48,13 @@ namespace PricelistMobile.Tests
             return Path.Combine(DataDir, sName + ".json");
         }
 
+        // Marks a user of the server's data locked, as the server's administrator does.
+        public void Lock(string sUser)
+        {
+            string sUsers = File.ReadAllText(DataFile("users"));
+            File.WriteAllText(DataFile("users"), sUsers.Replace("{\"sUserName\":\"" + sUser + "\",", "{\"sUserName\":\"" + sUser + "\",\"bLocked\":true,"));
+        }
+
         static void CopyFolder(string sFrom, string sTo)
         {
             foreach (string sFile in Directory.GetFiles(sFrom, "*", SearchOption.AllDirectories))
@@ -63,7 +70,8 @@ namespace PricelistMobile.Tests
             if (!oProcess.HasExited)
                 oProcess.Kill(true);
             oProcess.WaitForExit();
-            Directory.Delete(DataDir, true);
+            if (Directory.Exists(DataDir))
+                Directory.Delete(DataDir, true);
         }
     }
 }
