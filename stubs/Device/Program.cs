@@ -307,6 +307,9 @@ namespace Handset
                     return;
                 case MasterDetailPage oMasterDetail:
                     Walk(oMasterDetail.IsPresented ? oMasterDetail.Master : oMasterDetail.Detail, bTouchable);
+                    // The open panel is a drawer over the detail: a touch on the detail beside it closes it.
+                    if (oMasterDetail.IsPresented)
+                        Line("beside the panel", bTouchable ? () => oMasterDetail.IsPresented = false : (Action)null);
                     return;
                 case Label oLabel:
                     string sText = OneLine(oLabel.FormattedText != null ? oLabel.FormattedText.ToString() : oLabel.Text);

@@ -309,6 +309,7 @@ namespace PricelistMobile.Views
                 if (iCurrentLevel == 1)
                 {
                     await Navigation.PopAsync();
+                    Servant.bAlreadyTapped = false;
                     return;
                 }
 

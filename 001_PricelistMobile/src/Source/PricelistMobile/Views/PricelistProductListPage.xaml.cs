@@ -345,7 +345,6 @@ namespace PricelistMobile.Views
             oCustomBeforeWebView.HorizontalOptions = LayoutOptions.FillAndExpand;
             oCustomBeforeWebView.VerticalOptions = LayoutOptions.FillAndExpand;
 
-            oBody.Children.Add(stlNavigationAttributeContainer);
 
             oNavigationAttributeAfterDescriptionContainer = new ContentView();
             oNavigationAttributeAfterDescriptionContainer.Padding = 20;
