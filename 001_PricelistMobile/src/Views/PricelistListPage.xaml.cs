@@ -98,7 +98,7 @@ namespace PricelistMobile.Views
                 if (iNumberPricelistDownloaded > 0)
                 {
                     ServiceManager serviceManager = new ServiceManager();
-                    oCancellationTokenSource = new CancellationTokenSource();
+                    CancellationTokenSource oCancellationTokenSource = new CancellationTokenSource();
                     bool bHasNewUpdates = await serviceManager.GetUpdates(oPage, Servant.GetUserName(), Servant.GetApplicationBrand(), Servant.GetApplicationType(), Servant.GetBeverage(), Servant.GetTherma(), oCancellationTokenSource);
 
                     if (bHasNewUpdates == true)
