@@ -32,14 +32,13 @@ namespace Xamarin.Essentials
         }
     }
 
-    public static partial class Email
+    public static class Email
     {
         // The device's mail app gets the message through an Intent started on the current activity.
-        static Task PlatformComposeAsync(EmailMessage message)
+        public static Task ComposeAsync(EmailMessage message)
         {
             Intent intent = new Intent(message.Attachments.Count > 1 ? Intent.ActionSendMultiple : Intent.ActionSend);
             intent.SetType("message/rfc822");
-            intent.PutExtra(Intent.ExtraEmail, message.To.ToArray());
             intent.PutExtra(Intent.ExtraSubject, message.Subject);
             intent.PutExtra(Intent.ExtraText, message.Body);
             if (message.Attachments.Count > 0)
@@ -85,15 +84,6 @@ namespace Xamarin.Essentials
     {
         public string Subject { get; set; }
         public string Body { get; set; }
-        public List<string> To { get; set; } = new List<string>();
         public List<EmailAttachment> Attachments { get; set; } = new List<EmailAttachment>();
-    }
-
-    public static partial class Email
-    {
-        public static Task ComposeAsync(EmailMessage message)
-        {
-            return PlatformComposeAsync(message);
-        }
     }
 }

@@ -334,7 +334,7 @@ namespace Handset
                         Line("busy");
                     return;
                 case WebView oWeb:
-                    Line("web: " + (((oRenderer as IVisualElementRenderer)?.View as Android.Webkit.WebView)?.Url ?? (oWeb.Source as UrlWebViewSource)?.Url));
+                    Line("web: " + (((oRenderer as IVisualElementRenderer)?.View as Android.Webkit.WebView)?.Url));
                     return;
                 case ListView oList:
                     Rows(oList, bTouchable);
@@ -365,8 +365,6 @@ namespace Handset
                     iNumber = lstTouches.Count;
                 }
                 lstRowTexts = new List<string>();
-                if (oCell is TextCell oTextCell)
-                    lstRowTexts.Add(oTextCell.Text);
                 foreach (Element oChild in oCell.LogicalChildren.ToList())
                     Walk(oChild, bTouchable);
                 oScreen.Insert(iAt, (iNumber > 0 ? "[" + iNumber + "] " : "") + "row: " + string.Join(" | ", lstRowTexts.Where(s => !string.IsNullOrEmpty(s))) + Environment.NewLine);

@@ -15,13 +15,12 @@ namespace Xamarin.Forms
         public delegate void BindingPropertyChangedDelegate(BindableObject bindable, object oldValue, object newValue);
 
         public string PropertyName { get; private set; }
-        public Type ReturnType { get; private set; }
         public object DefaultValue { get; private set; }
         internal BindingPropertyChangedDelegate PropertyChanged;
 
         public static BindableProperty Create(string propertyName, Type returnType, Type declaringType, object defaultValue = null, BindingMode defaultBindingMode = BindingMode.OneWay, object validateValue = null, BindingPropertyChangedDelegate propertyChanged = null)
         {
-            return new BindableProperty { PropertyName = propertyName, ReturnType = returnType, DefaultValue = defaultValue, PropertyChanged = propertyChanged };
+            return new BindableProperty { PropertyName = propertyName, DefaultValue = defaultValue, PropertyChanged = propertyChanged };
         }
     }
 
@@ -88,17 +87,7 @@ namespace Xamarin.Forms
 
     public class Element : BindableObject
     {
-        Element parent;
-
-        public Element Parent
-        {
-            get { return parent; }
-            set { parent = value; OnParentSet(); }
-        }
-
-        protected virtual void OnParentSet()
-        {
-        }
+        public Element Parent { get; set; }
 
         // The elements below this one, as the platform walks them.
         public virtual IEnumerable<Element> LogicalChildren => Enumerable.Empty<Element>();
@@ -125,6 +114,15 @@ namespace Xamarin.Forms
         }
 
         internal bool inheritedContext;
+
+        // The child in place of the old one.
+        internal T Replace<T>(T old, T child) where T : Element
+        {
+            if (old != null)
+                old.Parent = null;
+            Adopt(child);
+            return child;
+        }
 
         internal void Adopt(Element child)
         {
@@ -165,7 +163,5 @@ namespace Xamarin.Forms
     {
         Task PushAsync(Page page);
         Task<Page> PopAsync();
-        Task PopToRootAsync();
-        IReadOnlyList<Page> NavigationStack { get; }
     }
 }

@@ -154,7 +154,6 @@ namespace Xamarin.Forms
 
         public static readonly Color Transparent = FromRgba(255, 255, 255, 0);
         public static readonly Color White = FromHex("FFFFFF");
-        public static readonly Color Black = FromHex("000000");
         public static readonly Color Gray = FromHex("808080");
         public static readonly Color DimGray = FromHex("696969");
         public static readonly Color Red = FromHex("FF0000");

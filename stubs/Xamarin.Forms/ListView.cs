@@ -85,16 +85,6 @@ namespace Xamarin.Forms
         public object SelectedItem { get; }
     }
 
-    public class ItemTappedEventArgs : EventArgs
-    {
-        public ItemTappedEventArgs(object group, object item)
-        {
-            Item = item;
-        }
-
-        public object Item { get; }
-    }
-
     public enum SeparatorVisibility { Default, None }
     public enum ListViewCachingStrategy { RetainElement, RecycleElement, RecycleElementAndDataTemplate }
 
@@ -132,7 +122,6 @@ namespace Xamarin.Forms
         public int RowHeight { get => Get(-1); set => Set(value); }
         public bool HasUnevenRows { get => Get(false); set => Set(value); }
         public SeparatorVisibility SeparatorVisibility { get => Get(SeparatorVisibility.Default); set => Set(value); }
-        public Color SeparatorColor { get => Get(Color.Default); set => Set(value); }
 
         public object SelectedItem
         {
@@ -148,13 +137,12 @@ namespace Xamarin.Forms
         }
 
         public event EventHandler<SelectedItemChangedEventArgs> ItemSelected;
-        public event EventHandler<ItemTappedEventArgs> ItemTapped;
 
         // The platform makes the cell of an item from the template, as a shown row.
         public Cell CreateCell(object item)
         {
             DataTemplate template = ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, this) : ItemTemplate;
-            Cell cell = template == null ? new TextCell { Text = item?.ToString() } : (Cell)template.CreateContent();
+            Cell cell = (Cell)template.CreateContent();
             cell.Parent = this;
             cell.BindingContext = item;
             return cell;
@@ -164,12 +152,6 @@ namespace Xamarin.Forms
         public void NotifyRowTapped(object item)
         {
             SelectedItem = item;
-            ItemTapped?.Invoke(this, new ItemTappedEventArgs(null, item));
         }
-    }
-
-    public class TextCell : Cell
-    {
-        public string Text { get; set; }
     }
 }

@@ -12,21 +12,13 @@ namespace Xamarin.Forms
     public class Page : VisualElement
     {
         public string Title { get => Get<string>(); set => Set(value); }
-        public ImageSource BackgroundImageSource { get => Get<ImageSource>(); set => Set(value); }
         public string BackgroundImage { get => Get<string>(); set => Set(value); }
         public Thickness Padding { get => Get(new Thickness()); set => Set(value); }
 
         // True while the page is the one shown, or part of it.
         public bool IsShown { get; private set; }
 
-        public event EventHandler Appearing;
-        public event EventHandler Disappearing;
-
         protected virtual void OnAppearing()
-        {
-        }
-
-        protected virtual void OnDisappearing()
         {
         }
 
@@ -41,7 +33,6 @@ namespace Xamarin.Forms
                 return;
             IsShown = true;
             OnAppearing();
-            Appearing?.Invoke(this, EventArgs.Empty);
         }
 
         public virtual void SendDisappearing()
@@ -49,8 +40,6 @@ namespace Xamarin.Forms
             if (!IsShown)
                 return;
             IsShown = false;
-            OnDisappearing();
-            Disappearing?.Invoke(this, EventArgs.Empty);
         }
 
         // The device's back key: true when the page handled it.
@@ -80,10 +69,7 @@ namespace Xamarin.Forms
             get { return content; }
             set
             {
-                if (content != null)
-                    content.Parent = null;
-                content = value;
-                Adopt(content);
+                content = Replace(content, value);
                 OnPropertyChanged();
             }
         }
@@ -102,8 +88,6 @@ namespace Xamarin.Forms
         }
 
         public Page CurrentPage => stack[stack.Count - 1];
-        public Page RootPage => stack[0];
-        public IReadOnlyList<Page> NavigationStack => stack;
         public override IEnumerable<Element> LogicalChildren => stack;
 
         public static void SetHasNavigationBar(BindableObject page, bool value)
@@ -138,12 +122,6 @@ namespace Xamarin.Forms
             page.Parent = null;
             OnPropertyChanged(nameof(CurrentPage));
             return Task.FromResult(page);
-        }
-
-        public async Task PopToRootAsync()
-        {
-            while (stack.Count > 1)
-                await PopAsync();
         }
 
         public override void SendAppearing()

@@ -20,24 +20,18 @@ namespace Xamarin.Forms
         public double WidthRequest { get => Get(-1.0); set => Set(value); }
         public double HeightRequest { get => Get(-1.0); set => Set(value); }
         public double MinimumWidthRequest { get => Get(-1.0); set => Set(value); }
-        public double MinimumHeightRequest { get => Get(-1.0); set => Set(value); }
         public double Scale { get => Get(1.0); set => Set(value); }
-        public double Opacity { get => Get(1.0); set => Set(value); }
-        public double TranslationX { get => Get(0.0); set => Set(value); }
-        public double TranslationY { get => Get(0.0); set => Set(value); }
         public Color BackgroundColor { get => Get(Color.Default); set => Set(value); }
         public Rectangle Bounds { get; private set; }
         public double Width => Bounds.Width;
         public double Height => Bounds.Height;
         public double X => Bounds.X;
         public double Y => Bounds.Y;
-        public bool IsFocused { get; private set; }
 
         public event EventHandler SizeChanged;
 
         public bool Focus()
         {
-            IsFocused = true;
             return true;
         }
 
@@ -57,7 +51,6 @@ namespace Xamarin.Forms
     {
         public LayoutOptions HorizontalOptions { get => Get(LayoutOptions.Fill); set => Set(value); }
         public LayoutOptions VerticalOptions { get => Get(LayoutOptions.Fill); set => Set(value); }
-        public Thickness Margin { get => Get(new Thickness()); set => Set(value); }
         public IList<IGestureRecognizer> GestureRecognizers { get; } = new List<IGestureRecognizer>();
     }
 
@@ -67,7 +60,6 @@ namespace Xamarin.Forms
 
     public class TapGestureRecognizer : Element, IGestureRecognizer
     {
-        public int NumberOfTapsRequired { get; set; } = 1;
         public event EventHandler Tapped;
 
         // The platform's touch.
@@ -80,7 +72,6 @@ namespace Xamarin.Forms
     public abstract class Layout : View
     {
         public Thickness Padding { get => Get(new Thickness()); set => Set(value); }
-        public bool IsClippedToBounds { get; set; }
 
         public void ForceLayout()
         {
@@ -210,22 +201,12 @@ namespace Xamarin.Forms
             get { return content; }
             set
             {
-                if (content != null)
-                    content.Parent = null;
-                content = value;
-                Adopt(content);
+                content = Replace(content, value);
                 OnPropertyChanged();
             }
         }
 
         public override IEnumerable<Element> LogicalChildren => content == null ? Enumerable.Empty<Element>() : new Element[] { content };
-    }
-
-    public class Frame : ContentView
-    {
-        public Color BorderColor { get => Get(Color.Default); set => Set(value); }
-        public bool HasShadow { get; set; }
-        public float CornerRadius { get; set; }
     }
 
     public enum ScrollOrientation { Vertical, Horizontal, Both }
@@ -238,7 +219,6 @@ namespace Xamarin.Forms
     public enum TextAlignment { Start, Center, End }
     [Flags]
     public enum FontAttributes { None = 0, Bold = 1, Italic = 2 }
-    public enum LineBreakMode { NoWrap, WordWrap, CharacterWrap, HeadTruncation, TailTruncation, MiddleTruncation }
 
     public class Label : View
     {
@@ -250,8 +230,6 @@ namespace Xamarin.Forms
         public FontAttributes FontAttributes { get => Get(FontAttributes.None); set => Set(value); }
         public TextAlignment HorizontalTextAlignment { get => Get(TextAlignment.Start); set => Set(value); }
         public TextAlignment VerticalTextAlignment { get => Get(TextAlignment.Start); set => Set(value); }
-        public LineBreakMode LineBreakMode { get => Get(LineBreakMode.WordWrap); set => Set(value); }
-        public int MaxLines { get => Get(-1); set => Set(value); }
     }
 
     [ContentProperty("Spans")]
@@ -272,16 +250,12 @@ namespace Xamarin.Forms
         public double FontSize { get; set; }
         public string FontFamily { get; set; }
         public Color TextColor { get; set; }
-        public Color ForegroundColor { get; set; }
     }
 
     public class Button : View
     {
         public string Text { get => Get<string>(); set => Set(value); }
         public Color TextColor { get => Get(Color.Default); set => Set(value); }
-        public Color BorderColor { get => Get(Color.Default); set => Set(value); }
-        public double BorderWidth { get => Get(-1.0); set => Set(value); }
-        public int CornerRadius { get => Get(-1); set => Set(value); }
         public double FontSize { get => Get(14.0); set => Set(value); }
         public string FontFamily { get => Get<string>(); set => Set(value); }
         public FontAttributes FontAttributes { get => Get(FontAttributes.None); set => Set(value); }
@@ -296,47 +270,15 @@ namespace Xamarin.Forms
         }
     }
 
-    public class TextChangedEventArgs : EventArgs
-    {
-        public TextChangedEventArgs(string oldTextValue, string newTextValue)
-        {
-            OldTextValue = oldTextValue;
-            NewTextValue = newTextValue;
-        }
-
-        public string OldTextValue { get; }
-        public string NewTextValue { get; }
-    }
-
     public class Entry : View
     {
-        public string Text
-        {
-            get => Get<string>();
-            set
-            {
-                string old = Text;
-                Set(value);
-                if (old != value)
-                    TextChanged?.Invoke(this, new TextChangedEventArgs(old, value));
-            }
-        }
+        public string Text { get => Get<string>(); set => Set(value); }
         public string Placeholder { get => Get<string>(); set => Set(value); }
         public bool IsPassword { get => Get(false); set => Set(value); }
         public Color TextColor { get => Get(Color.Default); set => Set(value); }
-        public Color PlaceholderColor { get => Get(Color.Default); set => Set(value); }
         public double FontSize { get => Get(14.0); set => Set(value); }
         public string FontFamily { get => Get<string>(); set => Set(value); }
         public TextAlignment HorizontalTextAlignment { get => Get(TextAlignment.Start); set => Set(value); }
-
-        public event EventHandler<TextChangedEventArgs> TextChanged;
-        public event EventHandler Completed;
-
-        // The platform's keyboard: the user ends the text.
-        public void SendCompleted()
-        {
-            Completed?.Invoke(this, EventArgs.Empty);
-        }
     }
 
     public enum Aspect { AspectFit, AspectFill, Fill }
@@ -427,31 +369,10 @@ namespace Xamarin.Forms
     public class ProgressBar : View
     {
         public double Progress { get => Get(0.0); set => Set(value); }
-        public Color ProgressColor { get => Get(Color.Default); set => Set(value); }
     }
 
     public class WebView : View
     {
-        public WebViewSource Source { get => Get<WebViewSource>(); set => Set(value); }
-    }
-
-    public abstract class WebViewSource
-    {
-        public static implicit operator WebViewSource(string url)
-        {
-            return new UrlWebViewSource { Url = url };
-        }
-    }
-
-    public class UrlWebViewSource : WebViewSource
-    {
-        public string Url { get; set; }
-    }
-
-    public class HtmlWebViewSource : WebViewSource
-    {
-        public string Html { get; set; }
-        public string BaseUrl { get; set; }
     }
 }
 
