@@ -4,7 +4,7 @@ using Xunit;
 
 namespace PricelistMobile.Tests
 {
-    // Jobs 5 to 8: open a pricelist, product page, search, view a document, on the device after a synchronize.
+    // Jobs 5 to 9: open a pricelist, product page, search, view a document, mail documents, on the device after a synchronize.
     public class BrowseTests
     {
         static DeviceRunner Open(ServerRunner oServer, string sPricelist, params string[] asOptions)
@@ -135,6 +135,38 @@ namespace PricelistMobile.Tests
                 Step(oDevice, "btnBack", "== PricelistProductPage", "row: Data Sheet");
                 Step(oDevice, "row: Data Sheet", "== WebViewPage", "web: file://" + sFile);
                 Step(oDevice, "btnBack", "== PricelistProductPage", "label: Product: 922001");
+            }
+        }
+
+        // Job 9: Android 8 and newer mail through Essentials, 7 and older through the BRAVERO mail classes.
+        [Theory]
+        [InlineData("10")]
+        [InlineData("7")]
+        public void DocumentsAddedToTheMailAreSentThroughTheMailApp(string sAndroid)
+        {
+            using (var oServer = new ServerRunner())
+            using (var oDevice = Open(oServer, "Professional Food 2024", "--android", sAndroid))
+            {
+                Step(oDevice, "row: Cooking", "row: Ovens");
+                Step(oDevice, "row: Ovens", "row: Combi ovens");
+                Step(oDevice, "row: Combi ovens", "== PricelistProductListPage", "row: Code: 922001");
+                string sPage = Step(oDevice, "row: Code: 922001", "== PricelistProductPage", "row: Brochure");
+                foreach (string sDocument in new[] { "Data Sheet", "Brochure" })
+                {
+                    oDevice.Send("tap " + Regex.Match(sPage, "row: " + sDocument + @"\n  \[(\d+)\] image: .*btnAddMail").Groups[1].Value);
+                    oDevice.WaitFor("alert: Information | Document added to mail.");
+                    sPage = Step(oDevice, "Ok", "== PricelistProductPage", "[1] image");
+                }
+                Step(oDevice, "btnBack", "== PricelistProductListPage");
+                Step(oDevice, "btnMenu", "== PricelistNavigationPanelPage", "button: Send Mail");
+                sPage = Step(oDevice, "button: Send Mail", "== PricelistAttachmentList", "row: Data Sheet", "row: Brochure");
+
+                oDevice.Send("tap " + Regex.Match(sPage, @"row: Brochure\n  \[(\d+)\] image: .*btnDelete").Groups[1].Value);
+                oDevice.WaitFor("alert: Information | Are you sure?");
+                Assert.DoesNotContain("Brochure", Step(oDevice, "Yes", "== PricelistAttachmentList", "row: Data Sheet", "[4] button: Send Mail"));
+
+                sPage = Step(oDevice, "button: Send Mail", "== PricelistNavigationPanelPage", "mail attachment: 922001_MAD.pdf (608 bytes)");
+                Assert.DoesNotContain("button: Send Mail", sPage);
             }
         }
     }
