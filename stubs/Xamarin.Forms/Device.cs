@@ -224,15 +224,11 @@ namespace Xamarin.Forms
     {
         public Rectangle(double x, double y, double width, double height)
         {
-            X = x;
-            Y = y;
             Width = width;
             Height = height;
         }
 
-        public double X { get; set; }
-        public double Y { get; set; }
-        public double Width { get; set; }
-        public double Height { get; set; }
+        public double Width { get; }
+        public double Height { get; }
     }
 }

@@ -25,8 +25,6 @@ namespace Xamarin.Forms
         public Rectangle Bounds { get; private set; }
         public double Width => Bounds.Width;
         public double Height => Bounds.Height;
-        public double X => Bounds.X;
-        public double Y => Bounds.Y;
 
         public event EventHandler SizeChanged;
 
