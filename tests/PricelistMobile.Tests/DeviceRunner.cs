@@ -129,11 +129,17 @@ namespace PricelistMobile.Tests
         public string Synchronize(params string[] asExpected)
         {
             WaitFor("button: Syncronize");
-            Tap("button: Syncronize");
-            WaitFor("Are you sure?");
-            Tap("Yes");
-            WaitFor("Pricelist received with success.");
+            Ask("button: Syncronize", "Yes", "Pricelist received with success.");
             Tap("Ok");
+            return WaitFor(asExpected);
+        }
+
+        // Taps the button, answers "Are you sure?", returns the first screen after it with every text.
+        public string Ask(string sButton, string sAnswer, params string[] asExpected)
+        {
+            Tap(sButton);
+            WaitFor("Are you sure?");
+            Tap(sAnswer);
             return WaitFor(asExpected);
         }
 

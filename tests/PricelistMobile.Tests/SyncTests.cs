@@ -17,7 +17,7 @@ namespace PricelistMobile.Tests
             using (var oDevice = new DeviceRunner(oServer.Address))
             {
                 oDevice.LogIn("mario", "mario1", "button: Syncronize");
-                Ask(oDevice, "button: Syncronize", "Yes", "Download Pricelist 1/2", "Professional Food 2024  Downloading Navigation", "busy", "progress: 0", "button: Cancel", "screen kept on");
+                oDevice.Ask("button: Syncronize", "Yes", "Download Pricelist 1/2", "Professional Food 2024  Downloading Navigation", "busy", "progress: 0", "button: Cancel", "screen kept on");
                 oDevice.WaitFor("Download Pricelist 2/2", "Professional Laundry 2024  Downloading Documents", "progress: 0.6", "screen kept on");
                 oDevice.WaitFor("Pricelist received with success.");
                 oDevice.Tap("Ok");
@@ -32,8 +32,8 @@ namespace PricelistMobile.Tests
             using (var oDevice = new DeviceRunner(oServer.Address))
             {
                 oDevice.LogIn("mario", "mario1", "button: Syncronize");
-                Ask(oDevice, "button: Syncronize", "Yes", "Downloading Product");
-                Assert.DoesNotMatch("Professional|screen kept on", Ask(oDevice, "button: Cancel", "Yes", "[3] button: Syncronize"));
+                oDevice.Ask("button: Syncronize", "Yes", "Downloading Product");
+                Assert.DoesNotMatch("Professional|screen kept on", oDevice.Ask("button: Cancel", "Yes", "[3] button: Syncronize"));
 
                 LogOff(oDevice);
                 oDevice.Send("type 1 empty");
@@ -41,7 +41,7 @@ namespace PricelistMobile.Tests
                 oDevice.WaitFor("entry: empty");
                 oDevice.Tap("button: Login");
                 oDevice.WaitFor("button: Syncronize");
-                Ask(oDevice, "button: Syncronize", "Yes", "alert: Error | No pricelist not found for user: empty");
+                oDevice.Ask("button: Syncronize", "Yes", "alert: Error | No pricelist not found for user: empty");
                 oDevice.Tap("Ok");
                 oDevice.WaitFor("[3] button: Syncronize");
             }
@@ -62,7 +62,7 @@ namespace PricelistMobile.Tests
 
                 Thread.Sleep(15000); // the first check runs 30 s after the page appeared
                 oDevice.WaitFor("label: You have some updates", "button: Download Update");
-                Ask(oDevice, "button: Download Update", "Yes", "Pricelist received with success.");
+                oDevice.Ask("button: Download Update", "Yes", "Pricelist received with success.");
                 oDevice.Tap("Ok");
                 Assert.DoesNotMatch("Food|updates", oDevice.WaitFor("label: Professional Laundry 2024"));
             }
@@ -78,9 +78,9 @@ namespace PricelistMobile.Tests
                 oDevice.Synchronize("label: Professional Laundry 2024");
                 Settings(oDevice, "label: Version 1.0", Online, "button: Clear pricelists data", "button: Clear documents cache");
 
-                Ask(oDevice, "button: Clear documents cache", "Yes", Online);
+                oDevice.Ask("button: Clear documents cache", "Yes", Online);
                 Assert.Equal(0, Folders(oDevice));
-                Ask(oDevice, "button: Clear pricelists data", "Yes", Online);
+                oDevice.Ask("button: Clear pricelists data", "Yes", Online);
                 oDevice.Tap("btnBack");
                 Assert.DoesNotContain("Professional", oDevice.WaitFor("== PricelistListPage", "[3] button: Syncronize"));
             }
@@ -98,13 +98,13 @@ namespace PricelistMobile.Tests
                 oDevice.Synchronize("label: Professional Laundry 2024");
                 Settings(oDevice, Online);
                 foreach (string sButton in new[] { "Put application in offline mode", "Clear pricelists data", "Clear documents cache" })
-                    Ask(oDevice, "button: " + sButton, "No", Online);
+                    oDevice.Ask("button: " + sButton, "No", Online);
                 Assert.Equal(2, Folders(oDevice));
                 oDevice.Tap("btnBack");
                 oDevice.WaitFor("label: Professional Laundry 2024");
 
                 Settings(oDevice, Online);
-                Ask(oDevice, "button: Put application in offline mode", "Yes", "Application now is in offline mode");
+                oDevice.Ask("button: Put application in offline mode", "Yes", "Application now is in offline mode");
                 oDevice.Tap("Ok");
                 Assert.DoesNotContain("Clear documents cache", oDevice.WaitFor(Offline, "button: Clear pricelists data"));
                 Assert.Equal(0, Folders(oDevice));
@@ -116,23 +116,14 @@ namespace PricelistMobile.Tests
                 Assert.True(File.Exists(Path.Combine(sFiles, "pdfs", "922001_MAD.pdf")) && File.Exists(Path.Combine(sFiles, "pdfs", "page1.html")));
 
                 Settings(oDevice, Offline);
-                Ask(oDevice, "button: Clear pricelists data", "Yes", Offline);
+                oDevice.Ask("button: Clear pricelists data", "Yes", Offline);
                 Assert.Equal(0, Folders(oDevice));
-                Ask(oDevice, "button: Put application in online mode", "Yes", "Application now is in online mode");
+                oDevice.Ask("button: Put application in online mode", "Yes", "Application now is in online mode");
                 oDevice.Tap("Ok");
                 oDevice.WaitFor(Online, "button: Clear documents cache");
                 oDevice.Tap("btnBack");
                 oDevice.WaitFor("== PricelistListPage", "[3] button: Syncronize");
             }
-        }
-
-        // Taps the button, answers "Are you sure?", returns the first screen after it with every text.
-        static string Ask(DeviceRunner oDevice, string sButton, string sAnswer, params string[] asExpected)
-        {
-            oDevice.Tap(sButton);
-            oDevice.WaitFor("Are you sure?");
-            oDevice.Tap(sAnswer);
-            return oDevice.WaitFor(asExpected);
         }
 
         static string Settings(DeviceRunner oDevice, params string[] asExpected)
