@@ -131,7 +131,6 @@ namespace Handset
             Assembly oHead = Assembly.Load("PricelistMobile.Android");
             Phone.sAppDir = Path.GetDirectoryName(oHead.Location);
             tActivity = oHead.GetTypes().Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
-            lstExports = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetCustomAttributes<ExportRendererAttribute>()).ToList();
 
             SynchronizationContext.SetSynchronizationContext(oLooper);
             oLooper.Post(_ => Launch(), null);
@@ -372,10 +371,10 @@ namespace Handset
             }
         }
 
-        // Within a row only what takes a touch gets a line of its own.
+        // Within a row only images and what takes a touch get a line of their own.
         static void Line(string sText, Action oTouch = null, Element oElement = null)
         {
-            if (lstRowTexts != null && oTouch == null)
+            if (lstRowTexts != null && oTouch == null && !(oElement is Image))
                 return;
             string sIndent = lstRowTexts != null ? "  " : "";
             if (oTouch != null)
@@ -394,9 +393,11 @@ namespace Handset
             return lstTaps.Count == 0 ? (Action)null : () => lstTaps.ForEach(t => t.SendTapped(oView));
         }
 
-        // The renderer that an [assembly: ExportRenderer] names for the element's type (or the nearest base type), made once.
-        static object Render(Element oElement)
+        // The renderer that an [assembly: ExportRenderer] of the loaded assemblies names for the element's type (or the nearest
+        // base type), made once.
+        internal static object Render(Element oElement)
         {
+            lstExports = lstExports ?? AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetCustomAttributes<ExportRendererAttribute>()).ToList();
             if (renderers.TryGetValue(oElement, out object oRenderer))
                 return oRenderer;
             for (Type t = oElement.GetType(); t != null; t = t.BaseType)

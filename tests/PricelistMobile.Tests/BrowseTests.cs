@@ -36,7 +36,7 @@ namespace PricelistMobile.Tests
                 Step(oDevice, "btnMenu", "== PricelistNavigationPanelPage", "row: Ovens");
                 Step(oDevice, "row: Ovens", "row: Combi ovens", "row: Convection ovens");
                 string sList = Step(oDevice, "row: Combi ovens", "== PricelistProductListPage", "row: Code: 922001");
-                Assert.Matches(@"row: Combi ovens 6 and 10 GN 1/1\n.*row: Code: 922001 \| Model: COMB061E.*\n.*row: Code: 922004.*\n.*row: Delivery in 4 weeks\.", sList);
+                Assert.Matches(@"row: Combi ovens 6 and 10 GN 1/1\n.*row: Code: 922001 \| Model: COMB061E.*\n  image: stream\n.*row: Code: 922004.*\n  image: \n.*row: Delivery in 4 weeks\.", sList);
 
                 Step(oDevice, "btnMenu", "== PricelistNavigationPanelPage", "row: Combi ovens");
                 Step(oDevice, "btnBack", "row: Ovens", "row: Ranges");
@@ -138,35 +138,86 @@ namespace PricelistMobile.Tests
             }
         }
 
-        // Job 9: Android 8 and newer mail through Essentials, 7 and older through the BRAVERO mail classes.
+        // From the panel's level of the ovens, the product page of 922001: each document's add-to-mail button, answered.
+        static void AddToMail(DeviceRunner oDevice, params string[] asDocuments)
+        {
+            Step(oDevice, "row: Combi ovens", "== PricelistProductListPage", "row: Code: 922001");
+            Step(oDevice, "row: Code: 922001", "== PricelistProductPage", "row: Leaflet");
+            foreach (string sDocument in asDocuments)
+            {
+                TapInRow(oDevice, sDocument, "btnAddMail");
+                oDevice.WaitFor("alert: Information | Document added to mail.");
+                Step(oDevice, "Ok", "== PricelistProductPage", "[1] image");
+            }
+        }
+
+        // Taps the image of the row that holds the text and whose source holds the button's name.
+        static void TapInRow(DeviceRunner oDevice, string sRow, string sButton)
+        {
+            oDevice.Send("tap " + Regex.Match(oDevice.Screen, "row: " + sRow + @"\n(?:  .*\n)*?  \[(\d+)\] image: .*" + sButton).Groups[1].Value);
+        }
+
+        // The attachment's delete button, "Are you sure?" answered.
+        static string Delete(DeviceRunner oDevice, string sAttachment, string sAnswer, params string[] asExpected)
+        {
+            TapInRow(oDevice, sAttachment, "btnDelete");
+            oDevice.WaitFor("alert: Information | Are you sure?");
+            return Step(oDevice, sAnswer, asExpected);
+        }
+
+        // Job 9: the list is kept for the next start; Android 8 and newer mail through Essentials, 7 and older through the
+        // BRAVERO mail classes (several files as a list of content URIs of copies in the external storage).
         [Theory]
         [InlineData("10")]
         [InlineData("7")]
-        public void DocumentsAddedToTheMailAreSentThroughTheMailApp(string sAndroid)
+        public void DocumentsAddedToTheMailAreKeptAndSentThroughTheMailApp(string sAndroid)
         {
             using (var oServer = new ServerRunner())
             using (var oDevice = Open(oServer, "Professional Food 2024", "--android", sAndroid))
             {
                 Step(oDevice, "row: Cooking", "row: Ovens");
                 Step(oDevice, "row: Ovens", "row: Combi ovens");
-                Step(oDevice, "row: Combi ovens", "== PricelistProductListPage", "row: Code: 922001");
-                string sPage = Step(oDevice, "row: Code: 922001", "== PricelistProductPage", "row: Brochure");
-                foreach (string sDocument in new[] { "Data Sheet", "Brochure" })
-                {
-                    oDevice.Send("tap " + Regex.Match(sPage, "row: " + sDocument + @"\n  \[(\d+)\] image: .*btnAddMail").Groups[1].Value);
-                    oDevice.WaitFor("alert: Information | Document added to mail.");
-                    sPage = Step(oDevice, "Ok", "== PricelistProductPage", "[1] image");
-                }
+                AddToMail(oDevice, "Data Sheet", "Brochure");
+                oDevice.Restart();
+                oDevice.LogIn("mario", "mario1", "== PricelistListPage", "Professional Food 2024");
+                Step(oDevice, "Professional Food 2024", "== PricelistNavigationPanelPage", "row: Cooking");
+                string sList = Step(oDevice, "button: Send Mail", "== PricelistAttachmentList", "row: Data Sheet", "row: Brochure");
+                Assert.Contains("row: Data Sheet\n  image: PricelistMobile.Images.data_sheet.png\n", sList);
+                Assert.Contains("row: Brochure\n  image: stream\n", sList);
+
+                string sPage = Step(oDevice, "button: Send Mail", "== PricelistNavigationPanelPage", "mail to: ",
+                    "mail attachment: 922001_MAD.pdf (608 bytes)", "mail attachment: cooking_BR.pdf (591 bytes)");
+                Assert.DoesNotContain("button: Send Mail", sPage);
+                Assert.Equal(sAndroid == "7", File.Exists(Path.Combine(oDevice.DataDir, "sdcard", "cooking_BR.pdf")));
+            }
+        }
+
+        // Job 9 on Android 7: delete asks first; one file goes as a single content URI; deleting the last closes the list.
+        [Fact]
+        public void DeletingAnAttachmentAsksAndTheLastOneClosesTheList()
+        {
+            using (var oServer = new ServerRunner())
+            using (var oDevice = Open(oServer, "Professional Food 2024", "--android", "7"))
+            {
+                Step(oDevice, "row: Cooking", "row: Ovens");
+                Step(oDevice, "row: Ovens", "row: Combi ovens");
+                AddToMail(oDevice, "Data Sheet", "Brochure");
                 Step(oDevice, "btnBack", "== PricelistProductListPage");
                 Step(oDevice, "btnMenu", "== PricelistNavigationPanelPage", "button: Send Mail");
-                sPage = Step(oDevice, "button: Send Mail", "== PricelistAttachmentList", "row: Data Sheet", "row: Brochure");
+                Step(oDevice, "button: Send Mail", "== PricelistAttachmentList", "row: Brochure");
+                Delete(oDevice, "Brochure", "No", "== PricelistAttachmentList", "row: Data Sheet", "row: Brochure");
+                Assert.DoesNotContain("Brochure", Delete(oDevice, "Brochure", "Yes", "== PricelistAttachmentList", "row: Data Sheet", "button: Send Mail"));
+                string sPage = Step(oDevice, "button: Send Mail", "== PricelistNavigationPanelPage", "mail attachment: 922001_MAD.pdf (608 bytes)");
+                Assert.DoesNotContain("Brochure", sPage);
 
-                oDevice.Send("tap " + Regex.Match(sPage, @"row: Brochure\n  \[(\d+)\] image: .*btnDelete").Groups[1].Value);
-                oDevice.WaitFor("alert: Information | Are you sure?");
-                Assert.DoesNotContain("Brochure", Step(oDevice, "Yes", "== PricelistAttachmentList", "row: Data Sheet", "[4] button: Send Mail"));
-
-                sPage = Step(oDevice, "button: Send Mail", "== PricelistNavigationPanelPage", "mail attachment: 922001_MAD.pdf (608 bytes)");
-                Assert.DoesNotContain("button: Send Mail", sPage);
+                // The row selected last does not answer a second tap: up a level and down again.
+                Step(oDevice, "btnBack", "row: Ovens");
+                Step(oDevice, "row: Ovens", "row: Combi ovens");
+                AddToMail(oDevice, "Leaflet");
+                Step(oDevice, "btnBack", "== PricelistProductListPage");
+                Step(oDevice, "btnMenu", "== PricelistNavigationPanelPage", "button: Send Mail");
+                Step(oDevice, "button: Send Mail", "== PricelistAttachmentList", "row: Leaflet");
+                Assert.DoesNotContain("Send Mail", Delete(oDevice, "Leaflet", "Yes", "== PricelistNavigationPanelPage", "row: Combi ovens"));
             }
         }
     }
