@@ -161,8 +161,7 @@ namespace PricelistMobile.Tests
         static string Delete(DeviceRunner oDevice, string sAttachment, string sAnswer, params string[] asExpected)
         {
             TapInRow(oDevice, sAttachment, "btnDelete");
-            oDevice.WaitFor("alert: Information | Are you sure?");
-            return Step(oDevice, sAnswer, asExpected);
+            return oDevice.Answer(sAnswer, asExpected);
         }
 
         // Job 9: the list is kept for the next start; Android 8 and newer mail through Essentials, 7 and older through the

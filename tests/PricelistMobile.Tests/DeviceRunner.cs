@@ -138,7 +138,13 @@ namespace PricelistMobile.Tests
         public string Ask(string sButton, string sAnswer, params string[] asExpected)
         {
             Tap(sButton);
-            WaitFor("Are you sure?");
+            return Answer(sAnswer, asExpected);
+        }
+
+        // Answers the "Are you sure?" that the last touch asked; returns the first screen after it with every text.
+        public string Answer(string sAnswer, params string[] asExpected)
+        {
+            WaitFor("alert: Information | Are you sure?");
             Tap(sAnswer);
             return WaitFor(asExpected);
         }
