@@ -99,8 +99,11 @@ namespace Xamarin.Forms
             this.owner = owner;
         }
 
+        // An element that the collection already holds is not added again.
         protected override void InsertItem(int index, T item)
         {
+            if (Contains(item))
+                return;
             base.InsertItem(index, item);
             owner.Adopt(item);
         }

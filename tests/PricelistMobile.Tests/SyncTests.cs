@@ -76,7 +76,10 @@ namespace PricelistMobile.Tests
             {
                 oDevice.LogIn("mario", "mario1", "button: Syncronize");
                 oDevice.Synchronize("label: Professional Laundry 2024");
-                Settings(oDevice, "label: Version 1.0", Online, "button: Clear pricelists data", "button: Clear documents cache");
+                string[] asShown = { "label: Version 1.0", Online, "button: Clear pricelists data", "button: Clear documents cache" };
+                string[] asLines = Settings(oDevice, asShown).Split('\n');
+                foreach (string sText in asShown)
+                    Assert.Single(asLines, s => s.Contains(sText));
 
                 oDevice.Ask("button: Clear documents cache", "Yes", Online);
                 Assert.Equal(0, Folders(oDevice));
