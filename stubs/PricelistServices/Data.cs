@@ -1,7 +1,6 @@
 // Replacement for the pricelist web service and document mirror of PricelistMobile: the records it serves, named as the app reads them, and the data folder they are read from.
 using System.Text.Encodings.Web;
 using System.Text.Json;
-using System.Text.Json.Serialization;
 
 // The body of every call the app posts (LoginModel, RequestPricelistListModel, RequestPricelistModel,
 // RequestTranslationModel, LogModel): one class, each call reads its own fields.
@@ -90,8 +89,7 @@ public class Product {
     public bool bConnectable { get; set; }
     public bool bQualifiesForIndustry40 { get; set; }
     public int iModelOrder { get; set; }
-    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)] // the app skips a missing key but fails on null
-    public ProductAttribute oPricelistProductAttributeModel { get; set; }
+    public ProductAttribute oPricelistProductAttributeModel { get; set; } // null is sent as null, as the node attribute is
 }
 
 public class ProductAttribute {

@@ -28,21 +28,26 @@ namespace PricelistMobile.Tests
         public void OpeningAPricelistWalksItsLevelsAndLeavesMyPricelistAnswering()
         {
             using (var oServer = new ServerRunner())
-            using (var oDevice = Open(oServer, "Professional Food 2024"))
             {
-                Step(oDevice, "row: Cooking", "row: Ovens", "row: Ranges");
-                Step(oDevice, "beside the panel", "== PricelistProductListPage", "label: Modular cooking for professional kitchens\\nGas and electric models",
-                    "web: file://" + Path.Combine(oDevice.DataDir, "files", "pdfs", "page1.html"), "label: All prices exclude VAT.");
-                Step(oDevice, "btnMenu", "== PricelistNavigationPanelPage", "row: Ovens");
-                Step(oDevice, "row: Ovens", "row: Combi ovens", "row: Convection ovens");
-                string sList = Step(oDevice, "row: Combi ovens", "== PricelistProductListPage", "row: Code: 922001");
-                Assert.Matches(@"row: Combi ovens 6 and 10 GN 1/1\n.*row: Code: 922001 \| Model: COMB061E.*\n  image: stream\n.*row: Code: 922004.*\n  image: \n.*row: Delivery in 4 weeks\.", sList);
+                // The laundry's node W5 and its products get the code of the food's Ovens, which have no products of their own.
+                foreach (string sName in new[] { "navigation", "products" })
+                    File.WriteAllText(oServer.DataFile(sName), File.ReadAllText(oServer.DataFile(sName)).Replace(":202,", ":101,"));
+                using (var oDevice = Open(oServer, "Professional Food 2024"))
+                {
+                    Step(oDevice, "row: Cooking", "row: Ovens", "row: Ranges");
+                    Step(oDevice, "beside the panel", "== PricelistProductListPage", "label: Modular cooking for professional kitchens\\nGas and electric models",
+                        "web: file://" + Path.Combine(oDevice.DataDir, "files", "pdfs", "page1.html"), "label: All prices exclude VAT.");
+                    Step(oDevice, "btnMenu", "== PricelistNavigationPanelPage", "row: Ovens");
+                    Step(oDevice, "row: Ovens", "row: Combi ovens", "row: Convection ovens");
+                    string sList = Step(oDevice, "row: Combi ovens", "== PricelistProductListPage", "row: Code: 922001");
+                    Assert.Matches(@"row: Combi ovens 6 and 10 GN 1/1\n.*row: Code: 922001 \| Model: COMB061E.*\n  image: stream\n.*row: Code: 922004.*\n  image: \n.*row: Delivery in 4 weeks\.", sList);
 
-                Step(oDevice, "btnMenu", "== PricelistNavigationPanelPage", "row: Combi ovens");
-                Step(oDevice, "btnBack", "row: Ovens", "row: Ranges");
-                Step(oDevice, "btnHome", "row: Cooking", "row: Accessories");
-                Step(oDevice, "btnBack", "== PricelistListPage");
-                Step(oDevice, "btnSetting", "== PricelistSettingsPage");
+                    Step(oDevice, "btnMenu", "== PricelistNavigationPanelPage", "row: Combi ovens");
+                    Step(oDevice, "btnBack", "row: Ovens", "row: Ranges");
+                    Step(oDevice, "btnHome", "row: Cooking", "row: Accessories");
+                    Step(oDevice, "btnBack", "== PricelistListPage");
+                    Step(oDevice, "btnSetting", "== PricelistSettingsPage");
+                }
             }
         }
 

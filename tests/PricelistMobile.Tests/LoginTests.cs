@@ -81,10 +81,13 @@ namespace PricelistMobile.Tests
             {
                 oDevice.LogIn("mario", "mario1", "== PricelistListPage");
                 oDevice.Synchronize("label: Professional Laundry 2024");
+                // The name typed with capitals is the same user: its pricelists stay.
+                oDevice.Send("back");
+                oDevice.LogIn("Mario", "mario1", "== PricelistListPage", "label: Professional Food 2024", "label: Professional Laundry 2024");
                 oServer.Dispose();
                 oDevice.Restart();
 
-                oDevice.LogIn("mario", "mario1", "== PricelistListPage", "label: Professional Food 2024", "label: Professional Laundry 2024");
+                oDevice.LogIn("Mario", "mario1", "== PricelistListPage", "label: Professional Food 2024", "label: Professional Laundry 2024");
             }
         }
 

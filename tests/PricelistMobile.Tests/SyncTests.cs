@@ -62,6 +62,16 @@ namespace PricelistMobile.Tests
 
                 Thread.Sleep(15000); // the first check runs 30 s after the page appeared
                 oDevice.WaitFor("label: You have some updates", "button: Download Update");
+                // The service's answer to a download refused is shown, and the pricelists stay as they were.
+                string sUsers = File.ReadAllText(oServer.DataFile("users"));
+                oServer.Lock("anna");
+                oDevice.Ask("button: Download Update", "Yes", "alert: Error | User is locked.");
+                oDevice.Tap("Ok");
+                oDevice.WaitFor("label: Professional Food 2024");
+                File.WriteAllText(oServer.DataFile("users"), sUsers);
+
+                Thread.Sleep(15000); // the next check, 30 s after the last one
+                oDevice.WaitFor("label: You have some updates", "button: Download Update");
                 oDevice.Ask("button: Download Update", "Yes", "Pricelist received with success.");
                 oDevice.Tap("Ok");
                 Assert.DoesNotMatch("Food|updates", oDevice.WaitFor("label: Professional Laundry 2024"));

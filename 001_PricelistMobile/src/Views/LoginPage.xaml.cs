@@ -53,7 +53,7 @@ namespace PricelistMobile.Views
             {
                 string _sUserNameSave = Servant.GetApplicationSetting(Servant.SETTING_USER_NAME, "");
                 string _sUserPasswordSave = Servant.GetApplicationSetting(Servant.SETTING_USER_PASSWORD, "");
-                if (_sUserNameSave == txbUsername.Text.ToString() && _sUserPasswordSave == txbPassword.Text.ToString())
+                if (_sUserNameSave == _sUserName && _sUserPasswordSave == txbPassword.Text.ToString())
                 {
                     await Navigation.PushAsync(new PricelistListPage());
                 }
@@ -67,7 +67,7 @@ namespace PricelistMobile.Views
                 string _sUserNameSave = Servant.GetApplicationSetting(Servant.SETTING_USER_NAME, "");
                 if (!String.IsNullOrEmpty(_sUserNameSave))
                 {
-                    if (_sUserNameSave != txbUsername.Text)
+                    if (_sUserNameSave != _sUserName)
                     {
                         App.Database.ClearPricelistTable();
 

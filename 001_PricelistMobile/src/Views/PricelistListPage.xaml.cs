@@ -67,13 +67,14 @@ namespace PricelistMobile.Views
                         {
                             await CheckUpdates();
                         });
-                        return true; // True = Repeat again, False = Stop the timer
+                        return Parent == Application.Current.MainPage; // True = Repeat again while the page is on the app's navigation stack, False = Stop the timer
                     });
 
                     await ShowPricelistList();
                 }
 
                 bFirstTime = false;
+                Servant.bPricelistDataCleared = false;
             } //if (bFirstTime == true || Servant.bPricelistDataCleared == true)
         }
 
@@ -325,7 +326,7 @@ namespace PricelistMobile.Views
                 else
                 {
                     Servant.bDownloadUpdates = false;
-                    await Servant.ShowMessageInfo(this, Servant.GetTranslation("Pricelist received with success."));
+                    await Servant.ShowMessageError(this, Servant.GetTranslation(sMessage));
                     
                     oBody.Children.Remove(btnSyncronize);
                     await ShowPricelistList();

@@ -29,7 +29,7 @@ namespace BRAVERO
                 if(oContent != null)
                     oLayout.Children.Remove(oContent);
                 oContent = value;
-                oLayout.Children.Add(oContent, () => Bounds);
+                oLayout.Children.Add(oContent, () => new Rectangle(0, 0, Width, Height));
             }
         }
 
@@ -70,7 +70,7 @@ namespace BRAVERO
                     break;
 
                 case BRAVEROPopupLocation.Right:
-                    o_popupPositionOnX = Constraint.Constant(GetRightX());
+                    o_popupPositionOnX = Constraint.RelativeToParent((p) => { return (Width - popupView.WidthRequest - GetRightX()); });
                     o_popupPositionOnY = Constraint.Constant(0);
                     break;
             }

@@ -17,7 +17,7 @@ namespace PricelistMobile
     public class Servant
     {
 
-        public static String    SERVICE_PATH = "http://api-server.example/PricelistServices/api";
+        public static String    SERVICE_PATH = "https://api-server.example/PricelistServices/api";
         public static ContentPage oCurrentPage = null;
         public static bool DESIGN_MODE = false;
         public static bool APP_ONLINE = false;
@@ -537,6 +537,7 @@ namespace PricelistMobile
                             oStringToken.iType = GetType(sProductDescriptionTOken);
                             oStringToken.sText = sProductDescriptionTOken;
                             lstStringToken.Add(oStringToken);                            
+                            sProductDescriptionTOken = string.Empty;
                         } else
                         {
                             oStringToken.iType = GetType(sProductDescriptionTOken);                            

@@ -609,7 +609,7 @@ namespace PricelistMobile {
 
                         var _oJsonProductAttribute = _oJsonProductItem["oPricelistProductAttributeModel"];
 
-                        if (_oJsonProductAttribute != null) {
+                        if (_oJsonProductAttribute != null && _oJsonProductAttribute.HasValues) {
                             PricelistProductAttributeData _oPricelistProductAttributeData = new PricelistProductAttributeData();
                             _oPricelistProductAttributeData.iPriceListId = Convert.ToInt32(_oJsonProductAttribute["iPriceListId"].ToString());
                             _oPricelistProductAttributeData.sIntCode = _oJsonProductAttribute["sIntCode"].ToString();

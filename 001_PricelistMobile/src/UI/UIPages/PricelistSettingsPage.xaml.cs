@@ -107,8 +107,6 @@ namespace PricelistMobile.Views {
 
       #endregion
 
-      this.oBody.Children.Add(lytBottomBody);
-
       LocalizeInterface();
 
       #region Design mode

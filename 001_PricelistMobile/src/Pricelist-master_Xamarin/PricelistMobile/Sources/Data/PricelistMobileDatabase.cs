@@ -162,7 +162,7 @@ namespace PricelistMobile.Sources.Data
         public async System.Threading.Tasks.Task<bool> HasProducts(PricelistNavigationData _oPricelistNavigationData)
         {
             // check if navigation has Products
-            if (await oSQLiteAsyncConnection.Table<PricelistProductData>().Where(i => i.iLevel == _oPricelistNavigationData.iNavigationCode).CountAsync() > 0)
+            if (await oSQLiteAsyncConnection.Table<PricelistProductData>().Where(i => i.iPriceListId == _oPricelistNavigationData.iPriceListId && i.iLevel == _oPricelistNavigationData.iNavigationCode).CountAsync() > 0)
             {
                 return true;
             }

@@ -225,7 +225,7 @@ namespace PricelistMobile.Sources.UserInterface
         {
             //Cast the general model to a specific.
             oProductlistModel = (PricelistProductListModel)BindingContext;
-            oPricelistProductData = oProductlistModel.oPricelistProductData;
+            oPricelistProductData = oProductlistModel?.oPricelistProductData;
             base.OnBindingContextChanged();
         }
 
