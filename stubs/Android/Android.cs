@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android: the Android members that the head (002_Android) calls, answered by the device (stubs/Device).
+// Stand-in for Mono.Android: the Android members that the head (PricelistMobile.Android) calls, answered by the device (stubs/Device).
 using System;
 using System.Collections.Generic;
 using System.IO;

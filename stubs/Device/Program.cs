@@ -1,4 +1,4 @@
-// The device: plays the Android phone that runs the app's head (002_Android) on the stand-ins. It has a screen, folders for
+// The device: plays the Android phone that runs the app's head (PricelistMobile.Android) on the stand-ins. It has a screen, folders for
 // the app's data, an Android version, one main thread (a looper), a launcher, the permission question, snackbars and a mail
 // app. After each burst of main-thread work it prints the shown screen as text, from "== Page" to "--", numbering what
 // takes a touch; it takes typed commands: tap N, type N TEXT, back, home, open, quit.

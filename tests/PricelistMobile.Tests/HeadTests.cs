@@ -47,7 +47,7 @@ namespace PricelistMobile.Tests
         public void ApplicationVersionIsTheVersionNameOfTheManifest()
         {
             Phone.sAppDir = Path.GetDirectoryName(typeof(BRAVEROApplicationVersionAndroid).Assembly.Location);
-            XElement oManifest = XDocument.Load(Path.Combine(DeviceRunner.Root, "002_Android", "Properties", "AndroidManifest.xml")).Root;
+            XElement oManifest = XDocument.Load(Path.Combine(DeviceRunner.Root, "PricelistMobile.Android", "Properties", "AndroidManifest.xml")).Root;
 
             Assert.Equal((string)oManifest.Attribute(Phone.A + "versionName"), new BRAVEROApplicationVersionAndroid().GetApplicationVersion());
         }
