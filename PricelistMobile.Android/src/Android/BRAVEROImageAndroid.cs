@@ -14,7 +14,7 @@ namespace BRAVERO
 
             var view = (BRAVEROImage)sender;
 
-            if (((BRAVEROImage)sender).ImageBytes != null)
+            if (view.ImageBytes != null)
             {
                 try
                 {
@@ -24,7 +24,7 @@ namespace BRAVERO
                         //we are actually just trying to get the image attributes but not the actual image.
                         decodeOptions.InJustDecodeBounds = true;
 
-                        byte[] bByte = ((BRAVEROImage)sender).ImageBytes;
+                        byte[] bByte = view.ImageBytes;
 
                         Android.Graphics.BitmapFactory.DecodeByteArray(bByte, 0, bByte.Length, decodeOptions);
 
