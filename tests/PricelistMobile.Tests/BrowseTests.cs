@@ -4,7 +4,7 @@ using Xunit;
 
 namespace PricelistMobile.Tests
 {
-    // Jobs 5 to 9: open a pricelist, product page, search, view a document, mail documents, on the device after a synchronize.
+    // Open a pricelist, product page, search, view a document, mail documents, on the device after a synchronize.
     public class BrowseTests
     {
         static DeviceRunner Open(ServerRunner oServer, string sPricelist, params string[] asOptions)
@@ -169,7 +169,7 @@ namespace PricelistMobile.Tests
             return oDevice.Answer(sAnswer, asExpected);
         }
 
-        // Job 9: the list is kept for the next start; Android 8 and newer mail through Essentials, 7 and older through the
+        // The list is kept for the next start; Android 8 and newer mail through Essentials, 7 and older through the
         // BRAVERO mail classes (several files as a list of content URIs of copies in the external storage).
         [Theory]
         [InlineData("10")]
@@ -196,7 +196,7 @@ namespace PricelistMobile.Tests
             }
         }
 
-        // Job 9 on Android 7: delete asks first; one file goes as a single content URI; deleting the last closes the list.
+        // On Android 7: delete asks first; one file goes as a single content URI; deleting the last closes the list.
         [Fact]
         public void DeletingAnAttachmentAsksAndTheLastOneClosesTheList()
         {

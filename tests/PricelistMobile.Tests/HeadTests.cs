@@ -9,7 +9,7 @@ using Xunit;
 
 namespace PricelistMobile.Tests
 {
-    // Jobs 13 and 14: the head's BRAVEROImage renderer and application version, in-process on the device's platform.
+    // The head's BRAVEROImage renderer and application version, in-process on the device's platform.
     public class HeadTests
     {
         // The renderer that the device makes for a shown BRAVEROImage with a requested size decodes the bytes into its image

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace PricelistMobile.Tests
 {
-    // Jobs 2, 11 and 12: log in, log off and resume, on the device against the server replacement.
+    // Log in, log off and resume, on the device against the server replacement.
     public class LoginTests
     {
         [Fact]

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace PricelistMobile.Tests
 {
-    // Job 1: MainActivity started on the device.
+    // MainActivity started on the device.
     public class StartTests
     {
         [Fact]

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace PricelistMobile.Tests
 {
-    // Jobs 3, 4 and 10: synchronize, updates and settings, on the device against the server replacement.
+    // Synchronize, updates and settings, on the device against the server replacement.
     public class SyncTests
     {
         const string Online = "[2] button: Put application in offline mode", Offline = "[2] button: Put application in online mode";
