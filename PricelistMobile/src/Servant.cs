@@ -124,7 +124,7 @@ namespace PricelistMobile
             return false;
         }
 
-        public static bool FolderExistAsync(string _sFolderName)
+        public static bool FolderExist(string _sFolderName)
         {
             String sPath = FileSystem.AppDataDirectory;
             if (System.IO.Directory.Exists(Path.Combine(sPath, _sFolderName)))
@@ -185,28 +185,28 @@ namespace PricelistMobile
 
         public static async Task<Byte[]> DownloadFile(String _sPriFilePath)
         {
-            Byte[] _abImage = null;
+            Byte[] _abFile = null;
             try
             {                
                 using (HttpClient _oHttpClient = new HttpClient())
                 {
-                    _abImage = await _oHttpClient.GetByteArrayAsync(Servant.ATTACHMENT_URL + _sPriFilePath);
+                    _abFile = await _oHttpClient.GetByteArrayAsync(Servant.ATTACHMENT_URL + _sPriFilePath);
                 }
             }
             catch (Exception)
             {                
             }
-            return _abImage;
+            return _abFile;
         }
 
         public static async Task<String> DownloadAndSavePdf(String _sPriFilePath)
         {
             try
             {
-                Byte[] abImage = await DownloadFile(_sPriFilePath);
+                Byte[] abFile = await DownloadFile(_sPriFilePath);
 
                 String sPath = FileSystem.AppDataDirectory;
-                if (abImage != null && abImage.Length > 0)
+                if (abFile != null && abFile.Length > 0)
                 {
                     String sFileName = _sPriFilePath;
                     int iPos = _sPriFilePath.LastIndexOf("/");
@@ -228,7 +228,7 @@ namespace PricelistMobile
                         File.Delete(sFileName);
                     }
 
-                    File.WriteAllBytes(sFileName, abImage);
+                    File.WriteAllBytes(sFileName, abFile);
                 
                     return sFileName;
                 }
@@ -508,9 +508,9 @@ namespace PricelistMobile
 
             try {
 
-                bool bLoop = false;
+                bool bDone = false;
 
-                while (!bLoop)
+                while (!bDone)
                 {                    
                     StringToken oStringToken = new StringToken();
                     int iPosStart = GetPosOfSpecialCharStart(sProductDescriptionTOken);
@@ -534,13 +534,13 @@ namespace PricelistMobile
                         iPosEnd = GetPosOfSpecialCharEnd(sProductDescriptionTOken);
                         if (iPosEnd == -1)
                         {
-                            oStringToken.iType = GetType(sProductDescriptionTOken);
+                            oStringToken.iType = GetTokenType(sProductDescriptionTOken);
                             oStringToken.sText = sProductDescriptionTOken;
                             lstStringToken.Add(oStringToken);                            
                             sProductDescriptionTOken = string.Empty;
                         } else
                         {
-                            oStringToken.iType = GetType(sProductDescriptionTOken);                            
+                            oStringToken.iType = GetTokenType(sProductDescriptionTOken);                            
                             oStringToken.sText = sProductDescriptionTOken.Substring(0,iPosEnd);
                             lstStringToken.Add(oStringToken);
                             sProductDescriptionTOken = sProductDescriptionTOken.Substring(iPosEnd);
@@ -549,7 +549,7 @@ namespace PricelistMobile
 
                     if (string.IsNullOrEmpty(sProductDescriptionTOken))
                     {
-                        bLoop = true;
+                        bDone = true;
                     }                    
                 }
             }
@@ -587,7 +587,7 @@ namespace PricelistMobile
             return oFormattedString;
         }
 
-        private static int GetType(String _sValue)
+        private static int GetTokenType(String _sValue)
         {
             int iType = 0;
             if (_sValue.IndexOf("<b>") != -1)

@@ -233,9 +233,9 @@ namespace PricelistMobile.Sources.Data
 
         }
 
-        public async System.Threading.Tasks.Task<System.Collections.Generic.List<PricelistProductAccessoryData>> GetIncludedAccessory(PricelistProductData _oPricelistNavigationData)
+        public async System.Threading.Tasks.Task<System.Collections.Generic.List<PricelistProductAccessoryData>> GetIncludedAccessory(PricelistProductData _oPricelistProductData)
         {
-            return await oSQLiteAsyncConnection.QueryAsync<PricelistProductAccessoryData>(string.Format("SELECT * FROM [PricelistProductAccessoryData] WHERE [bOptional] = 0 AND [iPriceListId] = {0} AND [sIntCode] = ? ", _oPricelistNavigationData.iPriceListId), _oPricelistNavigationData.sIntCode ?? string.Empty);
+            return await oSQLiteAsyncConnection.QueryAsync<PricelistProductAccessoryData>(string.Format("SELECT * FROM [PricelistProductAccessoryData] WHERE [bOptional] = 0 AND [iPriceListId] = {0} AND [sIntCode] = ? ", _oPricelistProductData.iPriceListId), _oPricelistProductData.sIntCode ?? string.Empty);
         }
 
         public async System.Threading.Tasks.Task<bool> HasOptionalAccessory(PricelistProductData oPricelistProductData)

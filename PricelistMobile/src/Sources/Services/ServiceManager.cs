@@ -70,25 +70,25 @@ namespace PricelistMobile {
 
         public async Task<string> GetPricelistList(BRAVEROLayout _oPage, string _sUserName, Int32 _iBrand, Int32 _iType, Boolean _bBeverage, Boolean _bTherma, CancellationTokenSource _oCancellationTokenSource) {
             string _sMessage = string.Empty;
-            RequestPricelistListModel _oRequestPricelistModel = new RequestPricelistListModel();
-            _oRequestPricelistModel.sUserName = _sUserName;
-            _oRequestPricelistModel.iBrand = _iBrand;
-            _oRequestPricelistModel.iType = _iType;
-            _oRequestPricelistModel.bBeverage = _bBeverage;
-            _oRequestPricelistModel.bTherma = _bTherma;
+            RequestPricelistListModel _oRequestPricelistListModel = new RequestPricelistListModel();
+            _oRequestPricelistListModel.sUserName = _sUserName;
+            _oRequestPricelistListModel.iBrand = _iBrand;
+            _oRequestPricelistListModel.iType = _iType;
+            _oRequestPricelistListModel.bBeverage = _bBeverage;
+            _oRequestPricelistListModel.bTherma = _bTherma;
 
             try {
                 List<PricelistData> lstPriceLists = await App.Database.GetPricelists();
-                _oRequestPricelistModel.asPricelistId = new string[lstPriceLists.Count];
+                _oRequestPricelistListModel.asPricelistId = new string[lstPriceLists.Count];
                 int iPriceListCounter = 0;
                 foreach (var _oItem in lstPriceLists) {
-                    _oRequestPricelistModel.asPricelistId[iPriceListCounter] = _oItem.iPricelistId.ToString();
+                    _oRequestPricelistListModel.asPricelistId[iPriceListCounter] = _oItem.iPricelistId.ToString();
                     iPriceListCounter++;
                 }
 
                 HttpClient _oHttpClient = GetHttpClient(Servant.DEFAULT_TIMEOUT);
 
-                HttpContent _oContent = new StringContent(JsonConvert.SerializeObject(_oRequestPricelistModel), Encoding.UTF8, "application/json");
+                HttpContent _oContent = new StringContent(JsonConvert.SerializeObject(_oRequestPricelistListModel), Encoding.UTF8, "application/json");
                 string sUrl = string.Empty;
                 if (Servant.bDownloadUpdates) {
                     sUrl = Servant.SERVICE_PATH + "/Pricelist/GetUpdatePricelistList";
@@ -158,25 +158,25 @@ namespace PricelistMobile {
         }
 
         public async Task<Boolean> GetUpdates(BRAVEROLayout _oPage, string _sUserName, Int32 _iBrand, Int32 _iType, Boolean _bBeverage, Boolean _bTherma, CancellationTokenSource _oCancellationTokenSource) {
-            RequestPricelistListModel _oRequestPricelistModel = new RequestPricelistListModel();
-            _oRequestPricelistModel.sUserName = _sUserName;
-            _oRequestPricelistModel.iBrand = _iBrand;
-            _oRequestPricelistModel.iType = _iType;
-            _oRequestPricelistModel.bBeverage = _bBeverage;
-            _oRequestPricelistModel.bTherma = _bTherma;
+            RequestPricelistListModel _oRequestPricelistListModel = new RequestPricelistListModel();
+            _oRequestPricelistListModel.sUserName = _sUserName;
+            _oRequestPricelistListModel.iBrand = _iBrand;
+            _oRequestPricelistListModel.iType = _iType;
+            _oRequestPricelistListModel.bBeverage = _bBeverage;
+            _oRequestPricelistListModel.bTherma = _bTherma;
 
             try {
                 List<PricelistData> lstPriceLists = await App.Database.GetPricelists();
-                _oRequestPricelistModel.asPricelistId = new string[lstPriceLists.Count];
+                _oRequestPricelistListModel.asPricelistId = new string[lstPriceLists.Count];
                 int iPriceListCounter = 0;
                 foreach (var _oItem in lstPriceLists) {
-                    _oRequestPricelistModel.asPricelistId[iPriceListCounter] = _oItem.iPricelistId.ToString();
+                    _oRequestPricelistListModel.asPricelistId[iPriceListCounter] = _oItem.iPricelistId.ToString();
                     iPriceListCounter++;
                 }
 
                 HttpClient _oHttpClient = GetHttpClient(Servant.DEFAULT_TIMEOUT);
 
-                HttpContent _oContent = new StringContent(JsonConvert.SerializeObject(_oRequestPricelistModel), Encoding.UTF8, "application/json");
+                HttpContent _oContent = new StringContent(JsonConvert.SerializeObject(_oRequestPricelistListModel), Encoding.UTF8, "application/json");
                 String sUrl = Servant.SERVICE_PATH + "/Pricelist/GetUpdatePricelistList";
 
                 HttpResponseMessage _oHttpMessage = await _oHttpClient.PostAsync(sUrl, _oContent, _oCancellationTokenSource.Token);
@@ -273,12 +273,12 @@ namespace PricelistMobile {
             return _sMessage;
         }
         private Boolean CreateFolders() {
-            if (Servant.FolderExistAsync(Servant.IMAGE_FOLDER_NAME)) {
+            if (Servant.FolderExist(Servant.IMAGE_FOLDER_NAME)) {
                 Servant.DeleteFolder(Servant.IMAGE_FOLDER_NAME);
             }
             Servant.CreateFolder(Servant.IMAGE_FOLDER_NAME);
 
-            if (Servant.FolderExistAsync(Servant.PDF_FOLDER_NAME)) {
+            if (Servant.FolderExist(Servant.PDF_FOLDER_NAME)) {
                 Servant.DeleteFolder(Servant.PDF_FOLDER_NAME);
             }
             Servant.CreateFolder(Servant.PDF_FOLDER_NAME);
@@ -290,9 +290,9 @@ namespace PricelistMobile {
                 Servant.lblMessageDetail.Text = Servant.sCurrentPricelistDescription + Servant.GetTranslation(" Downloading Navigation ");
 
                 HttpClient _oHttpClient = GetHttpClient(Servant.DEFAULT_TIMEOUT);
-                RequestPricelistModel _oRequestPricelistListModel = new RequestPricelistModel();
-                _oRequestPricelistListModel.iPricelistId = _iPricelistId;
-                HttpContent _oContent = new StringContent(JsonConvert.SerializeObject(_oRequestPricelistListModel), Encoding.UTF8, "application/json");
+                RequestPricelistModel _oRequestPricelistModel = new RequestPricelistModel();
+                _oRequestPricelistModel.iPricelistId = _iPricelistId;
+                HttpContent _oContent = new StringContent(JsonConvert.SerializeObject(_oRequestPricelistModel), Encoding.UTF8, "application/json");
                 String sUrl = Servant.SERVICE_PATH + "/Pricelist/GetPricelistNavigation";
                 HttpResponseMessage _oHttpMessage = await _oHttpClient.PostAsync(sUrl, _oContent, oCancellationTokenSource.Token);
 
@@ -325,9 +325,9 @@ namespace PricelistMobile {
                 Servant.lblMessageDetail.Text = Servant.sCurrentPricelistDescription + Servant.GetTranslation(" Downloading Product ");
 
                 HttpClient _oHttpClient = GetHttpClient(Servant.DEFAULT_TIMEOUT);
-                RequestPricelistModel _oRequestPricelistListModel = new RequestPricelistModel();
-                _oRequestPricelistListModel.iPricelistId = _iPricelistId;
-                HttpContent _oContent = new StringContent(JsonConvert.SerializeObject(_oRequestPricelistListModel), Encoding.UTF8, "application/json");
+                RequestPricelistModel _oRequestPricelistModel = new RequestPricelistModel();
+                _oRequestPricelistModel.iPricelistId = _iPricelistId;
+                HttpContent _oContent = new StringContent(JsonConvert.SerializeObject(_oRequestPricelistModel), Encoding.UTF8, "application/json");
                 String sUrl = Servant.SERVICE_PATH + "/Pricelist/GetPricelistProducts";
                 HttpResponseMessage _oHttpMessage = await _oHttpClient.PostAsync(sUrl, _oContent, oCancellationTokenSource.Token);
 
@@ -360,9 +360,9 @@ namespace PricelistMobile {
                 Servant.lblMessageDetail.Text = Servant.sCurrentPricelistDescription + Servant.GetTranslation(" Downloading Included Accessories ");
 
                 HttpClient _oHttpClient = GetHttpClient(Servant.DEFAULT_TIMEOUT);
-                RequestPricelistModel _oRequestPricelistListModel = new RequestPricelistModel();
-                _oRequestPricelistListModel.iPricelistId = _iPricelistId;
-                HttpContent _oContent = new StringContent(JsonConvert.SerializeObject(_oRequestPricelistListModel), Encoding.UTF8, "application/json");
+                RequestPricelistModel _oRequestPricelistModel = new RequestPricelistModel();
+                _oRequestPricelistModel.iPricelistId = _iPricelistId;
+                HttpContent _oContent = new StringContent(JsonConvert.SerializeObject(_oRequestPricelistModel), Encoding.UTF8, "application/json");
                 String sUrl = Servant.SERVICE_PATH + "/Pricelist/GetPricelistIncludedAccessories";
                 HttpResponseMessage _oHttpMessage = await _oHttpClient.PostAsync(sUrl, _oContent, _oCancellationTokenSource.Token);
 
@@ -395,9 +395,9 @@ namespace PricelistMobile {
                 Servant.lblMessageDetail.Text = Servant.sCurrentPricelistDescription + Servant.GetTranslation(" Downloading Optional Accessories ");
 
                 HttpClient _oHttpClient = GetHttpClient(Servant.DEFAULT_TIMEOUT);
-                RequestPricelistModel _oRequestPricelistListModel = new RequestPricelistModel();
-                _oRequestPricelistListModel.iPricelistId = _iPricelistId;
-                HttpContent _oContent = new StringContent(JsonConvert.SerializeObject(_oRequestPricelistListModel), Encoding.UTF8, "application/json");
+                RequestPricelistModel _oRequestPricelistModel = new RequestPricelistModel();
+                _oRequestPricelistModel.iPricelistId = _iPricelistId;
+                HttpContent _oContent = new StringContent(JsonConvert.SerializeObject(_oRequestPricelistModel), Encoding.UTF8, "application/json");
                 String sUrl = Servant.SERVICE_PATH + "/Pricelist/GetPricelistOptionalAccessories";
                 HttpResponseMessage _oHttpMessage = await _oHttpClient.PostAsync(sUrl, _oContent, _oCancellationTokenSource.Token);
 
@@ -430,9 +430,9 @@ namespace PricelistMobile {
                 Servant.lblMessageDetail.Text = Servant.sCurrentPricelistDescription + Servant.GetTranslation(" Downloading Documents ");
 
                 HttpClient _oHttpClient = GetHttpClient(Servant.DEFAULT_TIMEOUT);
-                RequestPricelistModel _oRequestPricelistListModel = new RequestPricelistModel();
-                _oRequestPricelistListModel.iPricelistId = _iPricelistId;
-                HttpContent _oContent = new StringContent(JsonConvert.SerializeObject(_oRequestPricelistListModel), Encoding.UTF8, "application/json");
+                RequestPricelistModel _oRequestPricelistModel = new RequestPricelistModel();
+                _oRequestPricelistModel.iPricelistId = _iPricelistId;
+                HttpContent _oContent = new StringContent(JsonConvert.SerializeObject(_oRequestPricelistModel), Encoding.UTF8, "application/json");
                 String sUrl = Servant.SERVICE_PATH + "/Pricelist/GetPricelistDocuments";
                 HttpResponseMessage _oHttpMessage = await _oHttpClient.PostAsync(sUrl, _oContent, _oCancellationTokenSource.Token);
 
@@ -465,12 +465,12 @@ namespace PricelistMobile {
                 Servant.lblMessageDetail.Text = Servant.sCurrentPricelistDescription + Servant.GetTranslation(" Downloading Translations ");
 
                 HttpClient _oHttpClient = GetHttpClient(Servant.DEFAULT_TIMEOUT);
-                RequestTranslationModel _oRequestTranslationListModel = new RequestTranslationModel();
-                _oRequestTranslationListModel.iBrand = _iBrand;
-                _oRequestTranslationListModel.slanguageCode = _sLanguageCode;
-                _oRequestTranslationListModel.sUserName = _sUserName;
-                _oRequestTranslationListModel.iType = _iType;
-                HttpContent _oContent = new StringContent(JsonConvert.SerializeObject(_oRequestTranslationListModel), Encoding.UTF8, "application/json");
+                RequestTranslationModel _oRequestTranslationModel = new RequestTranslationModel();
+                _oRequestTranslationModel.iBrand = _iBrand;
+                _oRequestTranslationModel.slanguageCode = _sLanguageCode;
+                _oRequestTranslationModel.sUserName = _sUserName;
+                _oRequestTranslationModel.iType = _iType;
+                HttpContent _oContent = new StringContent(JsonConvert.SerializeObject(_oRequestTranslationModel), Encoding.UTF8, "application/json");
                 String sUrl = Servant.SERVICE_PATH + "/Utility/GetTranslations";
                 HttpResponseMessage _oHttpMessage = await _oHttpClient.PostAsync(sUrl, _oContent, oCancellationTokenSource.Token);
 
@@ -539,29 +539,27 @@ namespace PricelistMobile {
                         var _oJsonNavigationAttribute = _oNavigation["oPricelistNavigationNodeAttribute"];
 
                         if (_oJsonNavigationAttribute.HasValues) {
-                            PricelistNavigationAttributeData _iPricelistNavigationAttributeData = new PricelistNavigationAttributeData();
-                            _iPricelistNavigationAttributeData.iPricelistId = Convert.ToInt32(_oJsonNavigationAttribute["iPricelistId"].ToString());
-                            _iPricelistNavigationAttributeData.iNavigationCode = Convert.ToInt32(_oJsonNavigationAttribute["iNavigationCode"].ToString());
-                            _iPricelistNavigationAttributeData.sBeforeText = _oJsonNavigationAttribute["sBeforeText"].ToString();
-                            _iPricelistNavigationAttributeData.sAfterText = _oJsonNavigationAttribute["sAfterText"].ToString();
-                            _iPricelistNavigationAttributeData.sBeforeSpecialPageFileName = _oJsonNavigationAttribute["sBeforeSpecialPageFileName"].ToString();
-                            _iPricelistNavigationAttributeData.sAfterScecialPageFileName = _oJsonNavigationAttribute["sAfterScecialPageFileName"].ToString();
-                            _iPricelistNavigationAttributeData.bPrintEnergeticClass = Convert.ToBoolean(_oJsonNavigationAttribute["bPrintEnergeticClass"].ToString());
-                            _iPricelistNavigationAttributeData.bNewPageBefore = Convert.ToBoolean(_oJsonNavigationAttribute["bNewPageBefore"].ToString());
-                            _iPricelistNavigationAttributeData.sTitleText = _oJsonNavigationAttribute["sTitleText"].ToString();
+                            PricelistNavigationAttributeData _oPricelistNavigationAttributeData = new PricelistNavigationAttributeData();
+                            _oPricelistNavigationAttributeData.iPricelistId = Convert.ToInt32(_oJsonNavigationAttribute["iPricelistId"].ToString());
+                            _oPricelistNavigationAttributeData.iNavigationCode = Convert.ToInt32(_oJsonNavigationAttribute["iNavigationCode"].ToString());
+                            _oPricelistNavigationAttributeData.sBeforeText = _oJsonNavigationAttribute["sBeforeText"].ToString();
+                            _oPricelistNavigationAttributeData.sAfterText = _oJsonNavigationAttribute["sAfterText"].ToString();
+                            _oPricelistNavigationAttributeData.sBeforeSpecialPageFileName = _oJsonNavigationAttribute["sBeforeSpecialPageFileName"].ToString();
+                            _oPricelistNavigationAttributeData.sAfterScecialPageFileName = _oJsonNavigationAttribute["sAfterScecialPageFileName"].ToString();
+                            _oPricelistNavigationAttributeData.bPrintEnergeticClass = Convert.ToBoolean(_oJsonNavigationAttribute["bPrintEnergeticClass"].ToString());
+                            _oPricelistNavigationAttributeData.bNewPageBefore = Convert.ToBoolean(_oJsonNavigationAttribute["bNewPageBefore"].ToString());
+                            _oPricelistNavigationAttributeData.sTitleText = _oJsonNavigationAttribute["sTitleText"].ToString();
 
                             if (!Servant.APP_ONLINE) {
-                                if (!string.IsNullOrEmpty(_iPricelistNavigationAttributeData.sBeforeSpecialPageFileName)) {
-                                    string sBeforeSpecialPageFileName = await DownloadSpecialPages(Servant.PDF_FOLDER_NAME, _iPricelistNavigationAttributeData.sBeforeSpecialPageFileName);
-                                    _iPricelistNavigationAttributeData.sBeforeSpecialPageFileName = sBeforeSpecialPageFileName;
+                                if (!string.IsNullOrEmpty(_oPricelistNavigationAttributeData.sBeforeSpecialPageFileName)) {
+                                    _oPricelistNavigationAttributeData.sBeforeSpecialPageFileName = await DownloadSpecialPages(Servant.PDF_FOLDER_NAME, _oPricelistNavigationAttributeData.sBeforeSpecialPageFileName);
                                 }
 
-                                if (!string.IsNullOrEmpty(_iPricelistNavigationAttributeData.sAfterScecialPageFileName)) {
-                                    string sAfterScecialPageFileName = await DownloadSpecialPages(Servant.PDF_FOLDER_NAME, _iPricelistNavigationAttributeData.sAfterScecialPageFileName);
-                                    _iPricelistNavigationAttributeData.sAfterScecialPageFileName = sAfterScecialPageFileName;
+                                if (!string.IsNullOrEmpty(_oPricelistNavigationAttributeData.sAfterScecialPageFileName)) {
+                                    _oPricelistNavigationAttributeData.sAfterScecialPageFileName = await DownloadSpecialPages(Servant.PDF_FOLDER_NAME, _oPricelistNavigationAttributeData.sAfterScecialPageFileName);
                                 }
                             }
-                            await App.Database.InsertPricelistNavigationAttribute(_iPricelistNavigationAttributeData);
+                            await App.Database.InsertPricelistNavigationAttribute(_oPricelistNavigationAttributeData);
                         }
                         await App.Database.InsertPricelistNavigation(_oPricelistNavigationData);
                         if (_oCancellationTokenSource.IsCancellationRequested) {
@@ -686,10 +684,9 @@ namespace PricelistMobile {
         private async Task<Boolean> SavePriceListDocuments(JToken[] _lstDocuments, CancellationTokenSource _oCancellationTokenSource) {
             if (_lstDocuments != null) {
                 if (_lstDocuments.Length > 0) {
-                    string sFilenameWithoutExtension = string.Empty;
                     int _iCounter = 1;
-                    foreach (var _lstDocument in _lstDocuments) {
-                        JObject _oDocument = (JObject)_lstDocument;
+                    foreach (var _oJsonDocument in _lstDocuments) {
+                        JObject _oDocument = (JObject)_oJsonDocument;
                         Servant.lblMessageDetail.Text = Servant.sCurrentPricelistDescription + Servant.GetTranslation(" Saving Documents ") + string.Format("{0}/{1}", _iCounter, _lstDocuments.Count());
                         PricelistDocumentData _oPricelistDocumentData = new PricelistDocumentData();
                         _oPricelistDocumentData.iPricelistId = Convert.ToInt32(_oDocument["iPricelistId"].ToString());
@@ -703,8 +700,7 @@ namespace PricelistMobile {
                         _oPricelistDocumentData.sFilePreviewPath = _oDocument["sFilePreviewPath"].ToString();
 
                         if (!Servant.APP_ONLINE && !string.IsNullOrEmpty(_oPricelistDocumentData.sFilePath)) {
-                            sFilenameWithoutExtension = await DownloadAttachment(Servant.PDF_FOLDER_NAME, _oPricelistDocumentData.sFilePath, _oCancellationTokenSource);
-                            _oPricelistDocumentData.sFilePath = sFilenameWithoutExtension;
+                            _oPricelistDocumentData.sFilePath = await DownloadAttachment(Servant.PDF_FOLDER_NAME, _oPricelistDocumentData.sFilePath, _oCancellationTokenSource);
                         }
 
                         if (!Servant.APP_ONLINE && !string.IsNullOrEmpty(_oPricelistDocumentData.sFilePreviewPath)) {
@@ -728,8 +724,8 @@ namespace PricelistMobile {
             if (_lstTranslations != null) {
                 if (_lstTranslations.Length > 0) {
                     int _iCounter = 1;
-                    foreach (var _lstTranslation in _lstTranslations) {
-                        JObject _oTranslation = (JObject)_lstTranslation;
+                    foreach (var _oJsonTranslation in _lstTranslations) {
+                        JObject _oTranslation = (JObject)_oJsonTranslation;
                         Servant.lblMessageDetail.Text = Servant.sCurrentPricelistDescription + Servant.GetTranslation(" Saving Translations ") + string.Format("{0}/{1}", _iCounter, _lstTranslations.Count());
                         TranslationData _oTranslationData = new TranslationData();
                         _oTranslationData.sTransationId = _oTranslation["sTranslationId"].ToString();
