@@ -69,8 +69,8 @@ namespace PricelistMobile
             string sUserPassword = Servant.GetApplicationSetting(Servant.SETTING_USER_PASSWORD, "");
             if (!string.IsNullOrEmpty(sUserName) && !string.IsNullOrEmpty(sUserPassword))
             {
-                ServiceManager osm = new ServiceManager();
-                await osm.DoLogin(sUserName, sUserPassword);
+                ServiceManager oServiceManager = new ServiceManager();
+                await oServiceManager.DoLogin(sUserName, sUserPassword);
                 if (Servant.bUserLocked)
                 {
                     await Servant.ShowMessageError(Servant.oCurrentPage, Servant.GetTranslation("User is Locked."));

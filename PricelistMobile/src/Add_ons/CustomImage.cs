@@ -18,7 +18,7 @@ namespace BRAVERO
                 	if (Device.OS != TargetPlatform.Android)
                 	{
                 		var o_this = (BRAVEROImage)bindable;
-                		((Image)bindable).Source = (string)o_this.ImageSource;
+                		o_this.Source = o_this.ImageSource;
                 	}
                 });
         

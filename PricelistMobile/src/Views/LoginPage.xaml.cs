@@ -53,7 +53,7 @@ namespace PricelistMobile.Views
             {
                 string _sUserNameSave = Servant.GetApplicationSetting(Servant.SETTING_USER_NAME, "");
                 string _sUserPasswordSave = Servant.GetApplicationSetting(Servant.SETTING_USER_PASSWORD, "");
-                if (_sUserNameSave == _sUserName && _sUserPasswordSave == txbPassword.Text.ToString())
+                if (_sUserNameSave == _sUserName && _sUserPasswordSave == txbPassword.Text)
                 {
                     await Navigation.PushAsync(new PricelistListPage());
                 }
@@ -81,7 +81,6 @@ namespace PricelistMobile.Views
                  _oLogModel.iType = 0;
                  _oLogModel.sDescription = "Login from Mobile";
                  _oLogModel.sKey = "LOGIN";
-                 UserProfileData _oUserProfileData = new UserProfileData();
                 Servant.sCurrenteLanguage = (await App.Database.GetUserProfile (Servant.GetUserName())).sLanguageCode;
 
 

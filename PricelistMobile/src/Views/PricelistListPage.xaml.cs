@@ -155,8 +155,7 @@ namespace PricelistMobile.Views
             oBody.Children.Add(stlMessageContainer);
             #endregion
 
-            List<Sources.Data.PricelistData> oList = await App.Database.GetPricelists();
-            oUIPricelistList = new Sources.UserInterface.UIPricelistList(oPage, oList);
+            oUIPricelistList = new Sources.UserInterface.UIPricelistList(oPage, await App.Database.GetPricelists());
             oBody.Children.Add(oUIPricelistList);
 
             return true;

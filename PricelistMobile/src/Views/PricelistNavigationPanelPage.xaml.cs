@@ -210,8 +210,7 @@ namespace PricelistMobile.Views
 
             dicSelectedNavigation.Add(iCurrentLevel, _oPricelistNavigationData);
 
-            List<PricelistNavigationData> lstResult = await GetLevel(iCurrentLevel, _oPricelistNavigationData);
-            this.livNavigation.ItemsSource = lstResult;
+            this.livNavigation.ItemsSource = await GetLevel(iCurrentLevel, _oPricelistNavigationData);
 
             ((ListView)sender).SelectedItem = null;
         }
@@ -273,8 +272,7 @@ namespace PricelistMobile.Views
                 iCurrentLevel = 1;
                 CreateListView();
 
-                List<PricelistNavigationData> lstResult = await App.Database.GetNavigationFirstLevel(Servant.oCurrentPricelistData.iPricelistId);
-                this.livNavigation.ItemsSource = lstResult;
+                this.livNavigation.ItemsSource = await App.Database.GetNavigationFirstLevel(Servant.oCurrentPricelistData.iPricelistId);
             }
 
             bFirstTime = false;

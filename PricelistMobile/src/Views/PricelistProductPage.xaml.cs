@@ -700,8 +700,8 @@ namespace PricelistMobile.Views
             {
                 return; // has been set to null, do not 'process' tapped event
             }
-            var selectedProduct = (PricelistDocumentData)e.SelectedItem;
-            await Navigation.PushAsync(new WebViewPage(selectedProduct));
+            var oSelectedDocument = (PricelistDocumentData)e.SelectedItem;
+            await Navigation.PushAsync(new WebViewPage(oSelectedDocument));
             ((ListView)sender).SelectedItem = null; // de-select the row
 
         }
@@ -738,8 +738,7 @@ namespace PricelistMobile.Views
                     String _sImageName = string.Empty;
                     if (!Servant.FileExist(Servant.IMAGE_FOLDER_NAME, oPricelistProductData.sPriFilePath))
                     {
-                        String sImageName = await Servant.DownloadAndSaveImage(oPricelistProductData.sPriFilePath);
-                        _sImageName = sImageName;
+                        _sImageName = await Servant.DownloadAndSaveImage(oPricelistProductData.sPriFilePath);
                     }
                     else {
                         _sImageName = Servant.ComposeFileName(Servant.IMAGE_FOLDER_NAME, oPricelistProductData.sPriFilePath);

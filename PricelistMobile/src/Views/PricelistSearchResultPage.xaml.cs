@@ -94,8 +94,8 @@ namespace PricelistMobile.Views {
       PricelistProductData _oPricelistProductData = (PricelistProductData) e.SelectedItem;
 
       if (_oPricelistProductData != null) {
-        PricelistNavigationData o = await App.Database.GetNavigationLevel(_oPricelistProductData.iPriceListId, _oPricelistProductData.iLevel);
-        await Navigation.PushAsync(new PricelistProductPage(o, _oPricelistProductData));
+        PricelistNavigationData _oPricelistNavigationData = await App.Database.GetNavigationLevel(_oPricelistProductData.iPriceListId, _oPricelistProductData.iLevel);
+        await Navigation.PushAsync(new PricelistProductPage(_oPricelistNavigationData, _oPricelistProductData));
       }
 
       ((ListView)sender).SelectedItem = null;

@@ -4,9 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using PricelistMobile.Sources;
-
-// ALIAS
-using Settings = PricelistMobile.Sources.UserInterface.UITopBarSettings;
+using PricelistMobile.Sources.UserInterface;
 
 namespace PricelistMobile.Views {
   [XamlCompilation(XamlCompilationOptions.Compile)]
@@ -14,7 +12,7 @@ namespace PricelistMobile.Views {
   
     #region Attributes
 
-    private Settings oUITopBarSettings;
+    private UITopBarSettings oUITopBarSettings;
 
     private Button btnApplicationMode;
 
@@ -38,7 +36,7 @@ namespace PricelistMobile.Views {
       NavigationPage.SetHasNavigationBar(this, false);
 
       // Adding Logo, Title and Menu
-      this.oUITopBarSettings = new Settings(Servant.GetTranslation(@"Settings"));
+      this.oUITopBarSettings = new UITopBarSettings(Servant.GetTranslation(@"Settings"));
       this.oUITopBarSettings.oMethodDelegate = OnToolBarClicked;
 
       // Setup body

@@ -108,8 +108,8 @@ namespace PricelistMobile.Views
 
 				if (Device.RuntimePlatform == "UWP")
 				{
-					int iPath = sFilePath.LastIndexOf("\\");
-					if (iPath != -1) sFilePath = sFilePath.Substring(iPath + 1);
+					int iPos = sFilePath.LastIndexOf("\\");
+					if (iPos != -1) sFilePath = sFilePath.Substring(iPos + 1);
 				}
 
                 Servant.HideBusy(oPage);

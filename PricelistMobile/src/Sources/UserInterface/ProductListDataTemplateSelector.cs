@@ -16,8 +16,8 @@ namespace PricelistMobile.Sources.UserInterface
 
         protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
         {
-            PricelistProductListModel sPricelistProductListModel = (PricelistProductListModel)item;
-            if (sPricelistProductListModel.oPricelistProductData != null)
+            PricelistProductListModel oPricelistProductListModel = (PricelistProductListModel)item;
+            if (oPricelistProductListModel.oPricelistProductData != null)
             {
                 return oDataTemplateProductCell;
             }

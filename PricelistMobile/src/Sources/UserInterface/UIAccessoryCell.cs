@@ -187,8 +187,7 @@ namespace PricelistMobile.Sources.UserInterface
                         string _sImageName = String.Empty;
                         if (!Servant.FileExist(Servant.IMAGE_FOLDER_NAME, oPricelistProductAccessoryData.sPriFilePath))
                         {
-                            string imagePath = await Servant.DownloadAndSaveImage(oPricelistProductAccessoryData.sPriFilePath);
-                            _sImageName = imagePath;
+                            _sImageName = await Servant.DownloadAndSaveImage(oPricelistProductAccessoryData.sPriFilePath);
                         }
                         else
                         {

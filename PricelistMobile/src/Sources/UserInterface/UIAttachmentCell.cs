@@ -118,8 +118,7 @@ namespace PricelistMobile.Sources.UserInterface
                         string _sImageName = String.Empty;
                         if (!Servant.FileExist(Servant.IMAGE_FOLDER_NAME, oPricelistAttachmentData.sFilePreviewPath))
                         {
-                            string imagePath = await Servant.DownloadAndSaveImage(oPricelistAttachmentData.sFilePreviewPath);
-                            _sImageName = imagePath;
+                            _sImageName = await Servant.DownloadAndSaveImage(oPricelistAttachmentData.sFilePreviewPath);
                         }
                         else
                         {

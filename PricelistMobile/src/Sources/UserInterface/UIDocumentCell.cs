@@ -47,10 +47,10 @@ namespace PricelistMobile.Sources.UserInterface
 
             if (Device.RuntimePlatform == Device.UWP)
             {
-                Button _oButtonSendMail = new Button();
-                _oButtonSendMail.Text = "Add Mail";
-                _oButtonSendMail.Clicked += _oButtonSendMail_Clicked;
-                stlCellContainer.Children.Add(_oButtonSendMail);
+                Button _oButtonAddMail = new Button();
+                _oButtonAddMail.Text = "Add Mail";
+                _oButtonAddMail.Clicked += _oButtonAddMail_Clicked;
+                stlCellContainer.Children.Add(_oButtonAddMail);
             }
             else
             {
@@ -79,7 +79,7 @@ namespace PricelistMobile.Sources.UserInterface
             SetupForDevice();
         }
 
-        private void _oButtonSendMail_Clicked(object sender, EventArgs e)
+        private void _oButtonAddMail_Clicked(object sender, EventArgs e)
         {
             Servant.AddDocumentToAttachmentList(oPricelistDocumentData);
             Servant.ShowMessageInfo(Servant.oCurrentPage, Servant.GetTranslation("Document added to mail."));
@@ -127,8 +127,7 @@ namespace PricelistMobile.Sources.UserInterface
                         String _sImageName = String.Empty;
                         if (!Servant.FileExist(Servant.IMAGE_FOLDER_NAME, oPricelistDocumentData.sFilePreviewPath))
                         {
-                            string imagePath = await Servant.DownloadAndSaveImage(oPricelistDocumentData.sFilePreviewPath);
-                            _sImageName = imagePath;
+                            _sImageName = await Servant.DownloadAndSaveImage(oPricelistDocumentData.sFilePreviewPath);
                         }
                         else
                         {

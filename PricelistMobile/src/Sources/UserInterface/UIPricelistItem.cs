@@ -89,7 +89,7 @@ namespace PricelistMobile.Sources.UserInterface
 
         private async Task<bool> OnTapPricelistItem()
         {
-            await ((NavigableElement)this).Navigation.PushAsync(new MainPage(oPricelistData));
+            await this.Navigation.PushAsync(new MainPage(oPricelistData));
 
             return true;
         }
